@@ -1,0 +1,75 @@
+using UnityEngine;
+
+public static class IPv6Detection {
+
+    /// <summary>
+    /// Read this only once IsComplete is true; until then it holds None.
+    /// </summary>
+    public static IPv6SupportType Result {
+        get; set;
+    }
+
+    public static bool IsComplete {
+        get; set;
+    }
+
+    /// <summary>
+    /// Runs once automatically when the game loads, without any scene object.
+    /// </summary>
+    [RuntimeInitializeOnLoadMethod]
+    public static void GetCurrentIpVersion() {
+        Result = IPv6SupportType.None;
+
+        try {
+            // One IPv6 and one IPv4 address are pinged in parallel.
+            var ping1 = new Ping("2001:4860:4860::8888");
+            var ping2 = new Ping("8.8.8.8");
+
+            // Both pings share a 3-second deadline measured in game time.
+            var timer = Time.time + 3f;
+
+            try {
+                // The delegate returns true while either ping is pending before the deadline. It
+                // returns false once a result is stored.
+                ThreadedDelegate.ExecuteUpdateLoop(
+                    () => {
+                        if(!ping2.isDone || !ping1.isDone) {
+                            if(Time.time < timer) {
+                                return true;
+                            }
+                        }
+                        if(Time.time > timer) {
+                            Debug.Log("IPv6Detection timed out");
+                            Result = IPv6SupportType.None;
+                            IsComplete = true;
+                            return false;
+                        }
+                        Debug.LogFormat("IPv4 time {0}ms", ping2.time);
+                        Debug.LogFormat("IPv6 time {0}ms", ping1.time);
+
+                        // A ping counts as answered when its time exceeds 3 ms.
+                        if(ping1.time > 3 && ping2.time > 3) {
+                            Result = IPv6SupportType.IPv4and6;
+                        } else if(ping1.time > 3 && ping2.time <= 3) {
+                            Result = IPv6SupportType.IPv6;
+                            Debug.Log("IPv4 test failed");
+                        } else if(ping2.time > 3 && ping1.time <= 3) {
+                            Result = IPv6SupportType.IPv4;
+                            Debug.Log("IPv6 test failed");
+                        } else {
+                            Result = IPv6SupportType.None;
+                        }
+                        Debug.Log(string.Format("Connection supports: {0}", Result));
+
+                        IsComplete = true;
+                        return false;
+                    });
+            } catch {
+                Result = IPv6SupportType.None;
+                IsComplete = true;
+            }
+        } catch {
+            Result = IPv6SupportType.None;
+        }
+    }
+}
