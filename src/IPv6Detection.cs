@@ -3,6 +3,12 @@ using UnityEngine;
 public static class IPv6Detection {
 
     /// <summary>
+    /// The hosts pinged for each IP version; settings, so a run can point them elsewhere.
+    /// </summary>
+    public static string ipv6Host = "2001:4860:4860::8888";
+    public static string ipv4Host = "8.8.8.8";
+
+    /// <summary>
     /// Read this only once IsComplete is true; until then it holds None.
     /// </summary>
     public static IPv6SupportType Result {
@@ -22,8 +28,8 @@ public static class IPv6Detection {
 
         try {
             // One IPv6 and one IPv4 address are pinged in parallel.
-            var ping1 = new Ping("2001:4860:4860::8888");
-            var ping2 = new Ping("8.8.8.8");
+            var ping1 = new Ping(ipv6Host);
+            var ping2 = new Ping(ipv4Host);
 
             // Both pings share a 3-second deadline measured in game time.
             var timer = Time.time + 3f;

@@ -9,8 +9,8 @@ using UnityEngine;
 public static class Localization
 {
     /// <summary>
-    /// Each value must equal the string hash of the member's name, as computed when the language
-    /// file is loaded. After renaming or adding a member, recompute the value the same way or
+    /// Each value must equal HashKey of the member's name, as computed when the language file is
+    /// loaded. After renaming or adding a member, recompute the value the same way or
     /// lookups fall back to the name.
     /// </summary>
     public enum Keys
@@ -41,8 +41,8 @@ public static class Localization
         GAME_OVER = -477802239,
         GLOBAL = 2105276323,
         /// <summary>
-        /// Short names like this one give small hashes because a string of a few characters gives a
-        /// small hash under the runtime's string hashing.
+        /// Short names like this one give small hashes because HashKey of a few characters is
+        /// small: 71 * 31 + 79.
         /// </summary>
         GO = 2280,
         HIGH_SCORE = 1395473813,
@@ -230,7 +230,7 @@ public static class Localization
 
                 // A duplicate key or hash throws here and is caught, so the first entry wins and
                 // the rest of the file still loads.
-                localizedStrings.Add(key.GetHashCode(), val);
+                localizedStrings.Add(HashKey(key), val);
             }
             catch (Exception exp)
             {
@@ -263,7 +263,7 @@ public static class Localization
 
         // Reformatted the same way as file keys, so "GAME-OVER" and "GAME_OVER" hit the same
         // entry.
-        int hashKey = ReformatKey(key).GetHashCode();
+        int hashKey = HashKey(ReformatKey(key));
 
         // Falls back to the key as passed in, before the dash replacement and trim.
         if (!localizedStrings.ContainsKey(hashKey))
@@ -283,7 +283,7 @@ public static class Localization
 
         // string.Format throws FormatException if the format refers to more arguments than given.
         string key = ReformatKey(string.Format(format, args));
-        int hashKey = key.GetHashCode();
+        int hashKey = HashKey(key);
 
         if (!localizedStrings.ContainsKey(hashKey))
             return key;
@@ -309,6 +309,16 @@ public static class Localization
     private static string ReformatKey(string key)
     {
         return key.Replace('-', '_').Trim();
+    }
+    /// <summary>
+    /// The same on every runtime: h = h * 31 + c over the characters.
+    /// </summary>
+    private static int HashKey(string key)
+    {
+        int hash = 0;
+        for (int i = 0; i < key.Length; i++)
+            hash = unchecked(hash * 31 + key[i]);
+        return hash;
     }
 
     /// <summary>

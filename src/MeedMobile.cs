@@ -4,6 +4,8 @@ using UnityEngine.Experimental.Networking;
 
 public class MeedMobile : MonoBehaviour
 {
+	public string launchUrl = "https://launch-tracker.example/api/meedmobile/launch?&platform={0}&id={1}&version={2}";
+
 	private IEnumerator Start()
 	{
 		// Waits for connectivity, checking every second with no limit.
@@ -11,7 +13,7 @@ public class MeedMobile : MonoBehaviour
 		{
 			yield return Yielders.Seconds(1f);
 		}
-		string url = "https://launch-tracker.example/api/meedmobile/launch?&platform={0}&id={1}&version={2}";
+		string url = launchUrl;
 		PlayerGameData playerData = null;
 		// The 20 s limit starts only after the network is reachable. With 2 s polls, that gives
 		// about ten checks.

@@ -225,7 +225,7 @@ public class ShipSelector : MonoBehaviour, IDragHandler, IBeginDragHandler, IEnd
 
     public void OnDrag(PointerEventData eventData)
     {
-        if(Game.State != Game.GameState.SplashScreen)
+        if(Game.State != Game.GameState.MainMenu)
         {
             return;
         }
@@ -239,7 +239,7 @@ public class ShipSelector : MonoBehaviour, IDragHandler, IBeginDragHandler, IEnd
 
     public void OnBeginDrag(PointerEventData eventData)
     {
-        if (Game.State != Game.GameState.SplashScreen)
+        if (Game.State != Game.GameState.MainMenu)
         {
             return;
         }

@@ -42,7 +42,7 @@ public class ShopItemInfo : MonoBehaviour
 		}
 
 		Color color = Color.white;
-		if (itemInfo.type != ItemData.Type.None)
+		if (itemInfo.type != ItemData.ItemType.None)
 		{
 			// The item type is used as an index into the menu's flashing colours, so that array
 			// needs an entry for every type.

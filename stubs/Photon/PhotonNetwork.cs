@@ -1,0 +1,255 @@
+// Stand-in for the multiplayer add-on's PhotonNetwork (in-process: one local client, remote players made by the host).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using ExitGames.Client.Photon;
+using UnityEngine;
+
+public static class PhotonNetwork {
+	public delegate void EventCallback(byte eventCode, object content, int senderId);
+	public static EventCallback OnEventCall;
+	public static bool automaticallySyncScene;
+	public static int sendRate, sendRateOnSerialize;
+
+	static readonly List<Action> later = new List<Action>();
+	static bool online, connecting, lobby, offline;
+	static int session, lastViewID;
+	static Room current;
+	static PhotonPlayer local;
+
+	static PhotonNetwork() {
+		Clear();
+		Host.Updating += () => {
+			var due = later.ToArray();
+			later.Clear();
+			foreach (var a in due) {
+				try { a(); } catch (Exception e) { Debug.LogException(e); }
+			}
+		};
+		Host.Resetting += Clear;
+	}
+
+	static void Clear() {
+		later.Clear();
+		OnEventCall = null;
+		online = connecting = lobby = offline = automaticallySyncScene = false;
+		sendRate = 20;
+		sendRateOnSerialize = 10;
+		session++;
+		lastViewID = 0;
+		current = null;
+		local = new PhotonPlayer(true, 1, "");
+	}
+
+	// Runs on a later frame, unless the session (connection, room) it belongs to has ended by then.
+	internal static void Later(Action a) {
+		int s = session;
+		later.Add(() => { if (s == session) a(); });
+	}
+
+	// A callback goes as a message to every active MonoBehaviour that has a method of that name.
+	static void Send(string method, params object[] args) {
+		foreach (var mb in UnityEngine.Object.FindObjectsOfType<UnityEngine.MonoBehaviour>()) {
+			Call(mb, method, args);
+		}
+	}
+
+	internal static void Call(UnityEngine.MonoBehaviour mb, string method, object[] args) {
+		for (var t = mb.GetType(); t != null && t != typeof(UnityEngine.MonoBehaviour); t = t.BaseType) {
+			var m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+				.FirstOrDefault(x => x.Name == method && x.GetParameters().Length <= args.Length);
+			if (m == null) {
+				continue;
+			}
+			try {
+				m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : args, null);
+			} catch (Exception e) {
+				Debug.LogException(e);
+			}
+			return;
+		}
+	}
+
+	public static PhotonPlayer player { get { return local; } }
+	public static PhotonPlayer[] playerList { get { return current == null ? new[] { local } : current.players.ToArray(); } }
+	public static PhotonPlayer[] otherPlayers { get { return current == null ? new PhotonPlayer[0] : current.players.Where(p => !p.isLocal).ToArray(); } }
+	public static Room room { get { return current; } }
+	public static bool connected { get { return online || offline; } }
+	public static bool connectedAndReady { get { return online || offline; } }
+	public static bool inRoom { get { return current != null; } }
+	public static bool insideLobby { get { return lobby; } }
+	// The local client makes every room it is in, so it is always the master there.
+	public static bool isMasterClient { get { return offline || current != null; } }
+	public static double time { get { return Time.realtimeSinceStartup; } }
+
+	public static bool offlineMode {
+		get { return offline; }
+		set {
+			if (value == offline && (!value || current != null)) {
+				return;
+			}
+			session++;
+			online = connecting = lobby = false;
+			current = null;
+			offline = value;
+			if (value) {
+				Enter(new Room("offline room", null));
+				Later(() => Send("OnJoinedRoom"));
+			}
+		}
+	}
+
+	static void Enter(Room r) {
+		r.players.Add(local);
+		current = r;
+		lobby = false;
+	}
+
+	public static bool ConnectUsingSettings(string gameVersion) {
+		if (online || connecting || offline) {
+			return false;
+		}
+		session++;
+		connecting = true;
+		Later(() => {
+			connecting = false;
+			online = true;
+			Send("OnConnectedToPhoton");
+			Later(() => {
+				lobby = true;
+				Send("OnJoinedLobby");
+			});
+		});
+		return true;
+	}
+
+	public static void Disconnect() {
+		bool was = online || offline;
+		session++;
+		online = connecting = lobby = offline = false;
+		current = null;
+		if (was) {
+			Later(() => Send("OnDisconnectedFromPhoton"));
+		}
+	}
+
+	// No other client makes rooms in-process, so there is never an open room to join.
+	public static bool JoinRandomRoom() {
+		if (!online || current != null) {
+			return false;
+		}
+		Later(() => Send("OnPhotonRandomJoinFailed", new object[] { new object[] { (short)0, "No open room to join" } }));
+		return true;
+	}
+
+	public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) {
+		if (!(online || offline) || current != null) {
+			return false;
+		}
+		var r = new Room(roomName ?? Guid.NewGuid().ToString(), roomOptions);
+		Later(() => {
+			if (current != null) {
+				return;
+			}
+			Enter(r);
+			Send("OnCreatedRoom");
+			Send("OnJoinedRoom");
+		});
+		return true;
+	}
+
+	public static bool LeaveRoom() {
+		if (current == null) {
+			return false;
+		}
+		session++;
+		current = null;
+		Later(() => Send("OnLeftRoom"));
+		return true;
+	}
+
+	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data) {
+		return Spawn(prefabName, position, rotation, data, local);
+	}
+
+	public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data) {
+		return Spawn(prefabName, position, rotation, data, null);
+	}
+
+	static GameObject Spawn(string prefabName, Vector3 position, Quaternion rotation, object[] data, PhotonPlayer owner) {
+		var prefab = Resources.Load<GameObject>(prefabName);
+		if (current == null || prefab == null) {
+			Debug.LogError("PhotonNetwork.Instantiate " + prefabName + ": " + (current == null ? "not in a room" : "no such prefab"));
+			return null;
+		}
+		// The prefab's view holds the id and owner while it is copied, so isMine already holds in the copy's Awake.
+		var view = prefab.GetComponent<PhotonView>();
+		if (view == null) {
+			view = prefab.AddComponent<PhotonView>();
+		}
+		view.Set(++lastViewID, owner, data);
+		var go = (GameObject)UnityEngine.Object.Instantiate((UnityEngine.Object)prefab, position, rotation);
+		view.Set(0, null, null);
+		view = go.GetComponent<PhotonView>();
+		view.Set(lastViewID, owner, data);
+		var info = new object[] { new PhotonMessageInfo(local, time, view) };
+		foreach (var mb in go.GetComponents<UnityEngine.MonoBehaviour>()) {
+			Call(mb, "OnPhotonInstantiate", info);
+		}
+		return go;
+	}
+
+	public static void Destroy(GameObject targetGo) {
+		UnityEngine.Object.Destroy(targetGo);
+	}
+
+	public static void RPC(PhotonView view, string methodName, PhotonTargets target, bool encrypt, params object[] parameters) {
+		view.RPC(methodName, target, parameters);
+	}
+
+	public static bool RaiseEvent(byte eventCode, object eventContent, bool sendReliable, RaiseEventOptions options) {
+		if (current == null) {
+			return false;
+		}
+		// Only the local client is in-process: it hears its own event when it is among the receivers.
+		if (options != null && (options.Receivers == ReceiverGroup.All || options.Receivers == ReceiverGroup.MasterClient)) {
+			int sender = local.ID;
+			Later(() => { if (OnEventCall != null) OnEventCall(eventCode, eventContent, sender); });
+		}
+		return true;
+	}
+
+	internal static void PropertiesChanged(PhotonPlayer p, Hashtable props) {
+		if (current != null) {
+			Later(() => Send("OnPhotonPlayerPropertiesChanged", new object[] { new object[] { p, props } }));
+		}
+	}
+
+	// Host side: a remote player joins the current room; null when there is no online room or it is closed or full.
+	public static PhotonPlayer HostJoin(string name) {
+		if (current == null || offline || !current.open || (current.maxPlayers > 0 && current.playerCount >= current.maxPlayers)) {
+			return null;
+		}
+		var p = new PhotonPlayer(false, ++current.lastID, name);
+		current.players.Add(p);
+		Later(() => Send("OnPhotonPlayerConnected", p));
+		return p;
+	}
+
+	// Host side: a remote player leaves the current room and the objects it owns are destroyed; false if no such player.
+	public static bool HostLeave(string name) {
+		var p = current == null ? null : current.players.Find(x => !x.isLocal && x.name == name);
+		if (p == null) {
+			return false;
+		}
+		current.players.Remove(p);
+		foreach (var v in UnityEngine.Object.FindObjectsOfType<PhotonView>()) {
+			if (v.owner == p) {
+				UnityEngine.Object.Destroy(v.gameObject);
+			}
+		}
+		Later(() => Send("OnPhotonPlayerDisconnected", p));
+		return true;
+	}
+}

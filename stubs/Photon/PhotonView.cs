@@ -1,0 +1,75 @@
+// Stand-in for the multiplayer add-on's PhotonView and its base behaviours (Photon.MonoBehaviour, Photon.PunBehaviour).
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public class PhotonView : Photon.MonoBehaviour {
+	public int viewID;
+	// null for a scene object, which belongs to the master client.
+	public PhotonPlayer owner;
+	public object[] instantiationData;
+
+	public int ownerId { get { return owner == null ? 0 : owner.ID; } }
+	public bool isMine { get { return owner == null ? PhotonNetwork.isMasterClient : owner.isLocal; } }
+
+	internal void Set(int id, PhotonPlayer player, object[] data) {
+		viewID = id;
+		owner = player;
+		instantiationData = data;
+	}
+
+	// Only the local client is in-process, so "others" reach nobody and the rest run here at once.
+	public void RPC(string methodName, PhotonTargets target, params object[] parameters) {
+		if (!this || target == PhotonTargets.Others || target == PhotonTargets.OthersBuffered || (target == PhotonTargets.MasterClient && !PhotonNetwork.isMasterClient)) {
+			return;
+		}
+		parameters = parameters ?? new object[0];
+		var info = new PhotonMessageInfo(PhotonNetwork.player, PhotonNetwork.time, this);
+		bool found = false;
+		foreach (var mb in GetComponents<UnityEngine.MonoBehaviour>()) {
+			foreach (var m in mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
+				if (m.Name != methodName || !Attribute.IsDefined(m, typeof(PhotonRPCAttribute))) {
+					continue;
+				}
+				var ps = m.GetParameters();
+				var args = ps.Length == parameters.Length + 1 && ps[ps.Length - 1].ParameterType == typeof(PhotonMessageInfo) ? parameters.Append(info).ToArray() : parameters;
+				if (ps.Length != args.Length || ps.Where((p, i) => args[i] == null ? p.ParameterType.IsValueType : !p.ParameterType.IsInstanceOfType(args[i])).Any()) {
+					continue;
+				}
+				found = true;
+				try {
+					m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, args, null);
+				} catch (Exception e) {
+					Debug.LogException(e);
+				}
+				break;
+			}
+		}
+		if (!found) {
+			Debug.LogError("PhotonView.RPC: no [PhotonRPC] method " + methodName + " for these arguments on " + name);
+		}
+	}
+}
+
+namespace Photon {
+	public class MonoBehaviour : UnityEngine.MonoBehaviour {
+		public PhotonView photonView { get { return GetComponent<PhotonView>(); } }
+	}
+
+	// The callbacks the stand-in sends, as overridable no-ops.
+	public class PunBehaviour : MonoBehaviour {
+		public virtual void OnConnectedToPhoton() { }
+		public virtual void OnFailedToConnectToPhoton(DisconnectCause cause) { }
+		public virtual void OnDisconnectedFromPhoton() { }
+		public virtual void OnJoinedLobby() { }
+		public virtual void OnPhotonRandomJoinFailed(object[] codeAndMsg) { }
+		public virtual void OnCreatedRoom() { }
+		public virtual void OnJoinedRoom() { }
+		public virtual void OnLeftRoom() { }
+		public virtual void OnPhotonPlayerConnected(PhotonPlayer newPlayer) { }
+		public virtual void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer) { }
+		public virtual void OnPhotonPlayerPropertiesChanged(object[] playerAndUpdatedProps) { }
+		public virtual void OnPhotonInstantiate(PhotonMessageInfo info) { }
+	}
+}

@@ -1,0 +1,125 @@
+// Stand-in for the Unity engine's Screen, Application, Debug, SystemInfo, LayerMask and Random (headless, for running the game's scripts).
+using System;
+using System.Globalization;
+using System.IO;
+using System.Runtime.InteropServices;
+
+namespace UnityEngine {
+	public static class Screen {
+		public static int width { get; set; } = 1280;
+		public static int height { get; set; } = 720;
+		public static float dpi { get; set; } = 96;
+		internal static void Reset() { width = 1280; height = 720; dpi = 96; }
+	}
+
+	public static class Application {
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+		public delegate void AdvertisingIdentifierCallback(string advertisingId, bool trackingEnabled, string errorMsg);
+		public static event LogCallback logMessageReceived;
+
+		public static string persistentDataPath {
+			get {
+				string p = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
+				if (string.IsNullOrEmpty(p)) p = Path.Combine(Path.GetTempPath(), "unity-standin-data");
+				Directory.CreateDirectory(p);
+				return p;
+			}
+		}
+		public static RuntimePlatform platform => Host.platform;
+		public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
+		public static bool isEditor => false;
+		public static bool isPlaying => true;
+		public static string version => "1.0";
+		public static int targetFrameRate { get; set; } = -1;
+		public static NetworkReachability internetReachability => Host.internetReachability;
+		public static SystemLanguage systemLanguage {
+			get {
+				CultureInfo c = CultureInfo.CurrentUICulture;
+				if (c.Name == "zh-TW" || c.Name == "zh-HK" || c.Name.StartsWith("zh-Hant")) return SystemLanguage.ChineseTraditional;
+				if (c.TwoLetterISOLanguageName == "zh") return SystemLanguage.ChineseSimplified;
+				foreach (SystemLanguage l in Enum.GetValues(typeof(SystemLanguage))) {
+					string n = l.ToString();
+					if (c.EnglishName.StartsWith(n, StringComparison.OrdinalIgnoreCase) && n != "Unknown") return l;
+				}
+				return SystemLanguage.English;
+			}
+		}
+		public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
+		public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback callback) {
+			string id = PlayerPrefs.GetString("__advertisingId", "");
+			if (id == "") { id = Guid.NewGuid().ToString(); PlayerPrefs.SetString("__advertisingId", id); }
+			Engine.nextFrame.Add(() => callback(id, true, ""));
+			return true;
+		}
+
+		internal static void RaiseLog(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
+		// Drops handlers that belong to objects of the previous scene.
+		internal static void Reset() {
+			targetFrameRate = -1;
+			if (logMessageReceived == null) return;
+			foreach (Delegate d in logMessageReceived.GetInvocationList())
+				if (d.Target is Object o && !o) logMessageReceived -= (LogCallback)d;
+		}
+	}
+
+	public static class Debug {
+		static readonly object gate = new object();
+		public static bool isDebugBuild => true;
+		public static void Log(object message) => Write(LogType.Log, message, "");
+		public static void Log(object message, Object context) => Log(message);
+		public static void LogWarning(object message) => Write(LogType.Warning, message, "");
+		public static void LogWarning(object message, Object context) => LogWarning(message);
+		public static void LogError(object message) => Write(LogType.Error, message, Environment.StackTrace);
+		public static void LogError(object message, Object context) => LogError(message);
+		public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
+		public static void LogException(Exception exception, Object context) => LogException(exception);
+		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
+		public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
+		public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
+		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0, bool depthTest = true) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0, bool depthTest = true) { }
+
+		static void Write(LogType type, object message, string stackTrace) {
+			string text = message == null ? "Null" : message.ToString();
+			lock (gate) Console.Out.WriteLine(type == LogType.Log ? text : type == LogType.Exception ? text + "\n" + stackTrace : type + ": " + text);
+			try { Application.RaiseLog(text, stackTrace, type); }
+			catch (Exception e) { lock (gate) Console.Out.WriteLine("Exception in a log handler: " + e); }
+		}
+	}
+
+	public static class SystemInfo {
+		public static string deviceUniqueIdentifier {
+			get {
+				string id = PlayerPrefs.GetString("__deviceUniqueIdentifier", "");
+				if (id == "") { id = Guid.NewGuid().ToString("N"); PlayerPrefs.SetString("__deviceUniqueIdentifier", id); }
+				return id;
+			}
+		}
+		public static string deviceModel => "Headless PC";
+		public static string deviceName => Environment.MachineName;
+		public static string operatingSystem => RuntimeInformation.OSDescription;
+	}
+
+	public struct LayerMask {
+		public int value;
+		public static implicit operator int(LayerMask m) => m.value;
+		public static implicit operator LayerMask(int v) => new LayerMask { value = v };
+		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "UI_Disabled" };
+		public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
+		public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] ?? "" : "";
+		public static int GetMask(params string[] layerNames) { int m = 0; foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
+	}
+
+	public static class Random {
+		static System.Random rng = new System.Random();
+		public static void InitState(int seed) => rng = new System.Random(seed);
+		public static int seed { set => InitState(value); }
+		public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
+		public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
+		public static float value => (float)rng.NextDouble();
+		public static Vector2 insideUnitCircle { get { Vector2 v; do v = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; } }
+		public static Vector3 insideUnitSphere { get { Vector3 v; do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; } }
+		public static Vector3 onUnitSphere { get { Vector3 v; do v = insideUnitSphere; while (v.sqrMagnitude < 1e-6f); return v.normalized; } }
+		public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
+	}
+}
