@@ -56,8 +56,13 @@ namespace DG.Tweening {
 			if (autoKill) killed = true;
 		}
 
+		// Engine objects match by reference (destroyed ones compare equal to each other), other ids by Equals.
 		internal bool Matches(object targetOrId) {
-			return targetOrId != null && (Equals(target, targetOrId) || Equals(id, targetOrId));
+			return targetOrId != null && (Same(target, targetOrId) || Same(id, targetOrId));
+		}
+
+		static bool Same(object a, object b) {
+			return a is UnityEngine.Object ? ReferenceEquals(a, b) : Equals(a, b);
 		}
 	}
 

@@ -20,7 +20,7 @@ namespace UnityEngine {
 		public static string persistentDataPath {
 			get {
 				string p = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
-				if (string.IsNullOrEmpty(p)) p = Path.Combine(Path.GetTempPath(), "unity-standin-data");
+				if (string.IsNullOrEmpty(p)) p = Path.Combine(Path.GetTempPath(), "engine-standin-data");
 				Directory.CreateDirectory(p);
 				return p;
 			}
@@ -119,7 +119,5 @@ namespace UnityEngine {
 		public static float value => (float)rng.NextDouble();
 		public static Vector2 insideUnitCircle { get { Vector2 v; do v = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; } }
 		public static Vector3 insideUnitSphere { get { Vector3 v; do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; } }
-		public static Vector3 onUnitSphere { get { Vector3 v; do v = insideUnitSphere; while (v.sqrMagnitude < 1e-6f); return v.normalized; } }
-		public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
 	}
 }

@@ -10,7 +10,7 @@ namespace UnityEngine {
 	internal sealed class ScriptMethods {
 		static readonly ConcurrentDictionary<Type, ScriptMethods> cache = new ConcurrentDictionary<Type, ScriptMethods>();
 		static readonly ConcurrentDictionary<(Type, string, int), MethodInfo> byName = new ConcurrentDictionary<(Type, string, int), MethodInfo>();
-		public MethodInfo Awake, OnEnable, OnDisable, Start, Update, FixedUpdate, LateUpdate, OnDestroy, OnApplicationQuit,
+		public MethodInfo Awake, OnEnable, OnDisable, Start, Update, FixedUpdate, LateUpdate, OnDestroy,
 			OnTriggerEnter2D, OnTriggerStay2D, OnTriggerExit2D, OnCollisionEnter2D, OnCollisionStay2D, OnCollisionExit2D;
 
 		public static ScriptMethods For(Type t) => cache.GetOrAdd(t, type => {
@@ -135,6 +135,7 @@ namespace UnityEngine {
 				foreach (Transform t in Subtree(g.tr)) all.Add(t.go);
 				foreach (GameObject x in all) foreach (Component c in x.comps.ToArray()) if (c is MonoBehaviour mb) Disable(mb);
 				foreach (GameObject x in all) foreach (Component c in x.comps.ToArray()) if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed) Call(mb, ScriptMethods.For(mb.GetType()).OnDestroy);
+				Physics2D.Leave(g);
 				foreach (GameObject x in all) { foreach (Component c in x.comps) c.destroyed = true; x.destroyed = true; }
 				g.tr.SetParentRaw(null);
 			} else if (o is Transform) {

@@ -65,10 +65,8 @@ namespace UnityEngine {
 		public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) => go.GetComponentsInParent<T>(includeInactive);
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
 		public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, null, options);
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.BroadcastMessage(methodName, value, options);
 	}
 
 	public class Behaviour : Component {
@@ -151,6 +149,11 @@ namespace UnityEngine {
 				foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
 					if (req != null && GetComponent(req) == null) AddComponent(req);
 			var c = (Component)Activator.CreateInstance(type, true);
+			// As the engine's serializer does, a serialized field of a [Serializable] class is never null.
+			for (Type t = type; t != null && t != typeof(Component); t = t.BaseType)
+				foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+					if (f.GetValue(c) == null && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && f.FieldType.IsClass && f.FieldType.IsSerializable && !typeof(Object).IsAssignableFrom(f.FieldType) && !typeof(Delegate).IsAssignableFrom(f.FieldType) && !(f.FieldType.Namespace ?? "").StartsWith("System") && !f.FieldType.IsArray && f.FieldType.GetConstructor(Type.EmptyTypes) != null)
+						f.SetValue(c, Activator.CreateInstance(f.FieldType));
 			c.go = this;
 			comps.Add(c);
 			Engine.OnComponentAdded(c);
@@ -170,27 +173,11 @@ namespace UnityEngine {
 			foreach (Transform ch in g.tr.children.ToArray()) CollectChildren(ch.go, includeInactive, l);
 		}
 		public T GetComponentInParent<T>() { for (Transform t = tr; t != null; t = t.parentTr) { T c = t.go.GetComponent<T>(); if (c != null) return c; } return default; }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) {
-			var l = new List<T>();
-			for (Transform t = tr; t != null; t = t.parentTr) if (includeInactive || t.go.activeInHierarchy) l.AddRange(t.go.GetComponents<T>());
-			return l.ToArray();
-		}
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
 			if (!Engine.SendMessage(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			bool any = false;
-			foreach (Transform t in Engine.Subtree(tr)) if (t.go.activeInHierarchy) any |= Engine.SendMessage(t.go, methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-
-		public static GameObject Find(string name) {
-			foreach (GameObject g in Engine.allObjects) if (!g.destroyed && g.name == name && g.activeInHierarchy) return g;
-			return null;
-		}
 	}
 }

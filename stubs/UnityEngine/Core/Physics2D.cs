@@ -161,6 +161,16 @@ namespace UnityEngine {
 			touching = now;
 		}
 
+		// Pairs touching a collider that is about to be destroyed end now, while its components still exist.
+		internal static void Leave(GameObject g) {
+			foreach (var kv in new List<KeyValuePair<(Collider2D, Collider2D), bool>>(touching)) {
+				if (!kv.Key.Item1.transform.IsChildOf(g.transform) && !kv.Key.Item2.transform.IsChildOf(g.transform)) continue;
+				touching.Remove(kv.Key);
+				if (kv.Value) Trigger(kv.Key.Item1, kv.Key.Item2, "OnTriggerExit2D");
+				else Collide(kv.Key.Item1, kv.Key.Item2, (kv.Key.Item1.WorldCenter() + kv.Key.Item2.WorldCenter()) * 0.5f, "OnCollisionExit2D");
+			}
+		}
+
 		static void Trigger(Collider2D a, Collider2D b, string message) { Send(a, message, b); Send(b, message, a); }
 		static void Collide(Collider2D a, Collider2D b, Vector2 p, string message) {
 			Send(a, message, MakeCollision(a, b, p));
