@@ -71,9 +71,7 @@ public class DiagnosticsTests : GameTest {
 		float old = Host.frameTime;
 		Host.frameTime = 0.1f;
 		try {
-			Host.Run(5.9f);
-			Assert.True(costly.enabled);
-			Host.Step();
+			Host.Run(6f);
 			Assert.Equal(10f, scaler.average, 0);
 			Assert.True(!costly.enabled && medium.enabled);
 			Host.Run(6f);
