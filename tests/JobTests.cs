@@ -142,4 +142,212 @@ public class JobTests : GameTest {
 		Assert.Equal(MenuManager.Menus.HUD, CurrentMenu);
 		Assert.True(Game.myShip);
 	}
+
+	[Fact]
+	public void MultiplayerSearchCancelMatchResultsAndGameOver() {
+		StartGame();
+		Menu_Main main = Find<Menu_Main>();
+		Press("Menu_Main.OnClickMultiplayer");
+		Assert.Equal(Localization.CONNECTING, main.searchingText.text);
+		Host.Run(0.5f);
+		Assert.True(PhotonNetwork.inRoom);
+		Press("Menu_Main.OnCancelMultiplayer");
+		Host.Run(0.5f);
+		Assert.False(PhotonNetwork.inRoom);
+		Assert.True(main.multiplayerButton.interactable);
+		Assert.Equal(Game.GameState.MainMenu, Game.State);
+
+		Press("Menu_Main.OnClickMultiplayer");
+		Host.Run(0.5f);
+		Assert.Equal(Localization.FINDING_PILOTS.ToUpper(), main.searchingText.text);
+		Assert.True(Game.myShip);
+		Assert.NotNull(PhotonNetwork.HostJoin("BOB"));
+		Assert.True(Host.RunUntil(() => main.searchingText.text == "3", 30f));
+		Assert.True(Host.RunUntil(() => CurrentMenu == MenuManager.Menus.HUD, 5f));
+		Host.Run(0.5f);
+		Assert.Equal(Game.GameState.Running, Game.State);
+
+		// The last ship standing wins; the results pay the local row for first place.
+		int coins = Game.playerData.currency;
+		Assert.True(PhotonNetwork.HostLeave("BOB"));
+		Host.Run(0.5f);
+		Assert.Equal(MenuManager.Menus.MultiplayerResults, CurrentMenu);
+		Menu_MultiplayerResultMenu results = Find<Menu_MultiplayerResultMenu>();
+		Assert.Equal(PhotonNetwork.player.name, results.playerPositions[0].text);
+		Assert.Equal("BOB", results.playerPositions[1].text);
+		Assert.Equal("+300", results.playerCurrencyBonuses[0].text);
+		Assert.Equal(coins + 300, Game.playerData.currency);
+
+		Host.Run(3.5f);
+		Assert.Equal(Game.GameState.GameOver, Game.State);
+		Press("Menu_MultiplayerResultMenu.GoToNextMenu");
+		Assert.Equal(MenuManager.Menus.GameOver, CurrentMenu);
+	}
+
+	private static void PostToServer(string path, string form) {
+		using (var client = new System.Net.Http.HttpClient()) {
+			var body = new System.Net.Http.StringContent(form, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded");
+			client.PostAsync(Server.BaseUrl + path, body).Result.EnsureSuccessStatusCode();
+		}
+	}
+
+	[Fact]
+	public void LeaderboardNamesBoardsPagesShipsAndFailures() {
+		string suffix = System.Guid.NewGuid().ToString("N").Substring(0, 6).ToUpper();
+		PostToServer("users/register", "name=TAKEN" + suffix + "&deviceId=other-device");
+		for (int i = 0; i < 11; i++) {
+			PostToServer("users/register", "name=P" + i + suffix + "&deviceId=other-device");
+			PostToServer("scores", "name=P" + i + suffix + "&ship=16&score=" + (1000 + i));
+		}
+		StartGame();
+		MenuManager.Instance.ShowMenu(MenuManager.Menus.Leaderboard);
+		Host.Run(0.5f);
+		Menu_Leaderboard board = Find<Menu_Leaderboard>();
+
+		board.ValidateInput("");
+		Assert.Equal(board.nameInput.gameObject, Menu.eventSystem.currentSelectedGameObject);
+		string badWord = Resources.Load<TextAsset>("badwords").text.Split('\n')[0].Trim();
+		board.ValidateInput(badWord);
+		Assert.Equal(Localization.CANNOT_USE_NAME.ToUpperInvariant(), MenuManager.Instance.popupDialog.messageText.text);
+
+		board.ValidateInput("taken" + suffix);
+		Assert.True(Host.RunUntil(() => MenuManager.Instance.popupDialog.messageText.text == Localization.NAME_ALREADY_TAKEN.ToUpperInvariant()));
+		Assert.Null(Game.playerData.name);
+
+		board.ValidateInput("ace" + suffix);
+		Assert.True(Host.RunUntil(() => Game.playerData.name == "ACE" + suffix));
+		Assert.True(Host.RunUntil(() => board.currentRank.text == string.Format(Localization.RANK, 1) || board.items[0].playerName.text.EndsWith("ACE" + suffix)));
+
+		// Signing in again from this device.
+		Game.playerData.name = null;
+		board.ValidateInput("ace" + suffix);
+		Assert.True(Host.RunUntil(() => Game.playerData.name == "ACE" + suffix));
+
+		// The dearest ship is last in the leaderboard's ship order, one step back from the first.
+		board.SetShip(-1);
+		Assert.True(Host.RunUntil(() => board.items[0].playerName.text == "1. P10" + suffix));
+		Assert.Equal("1010", board.items[0].score.text);
+		board.SetPage(1);
+		Assert.True(Host.RunUntil(() => board.items[0].playerName.text == "11. P0" + suffix));
+		Assert.False(board.nextPageButton.gameObject.activeSelf);
+
+		Game.Instance.serverUrl = "http://127.0.0.1:1/";
+		board.SetPage(-1);
+		Assert.True(Host.RunUntil(() => board.items[0].playerName.text == Localization.LEADERBOARD_FAILED));
+	}
+
+	private static void AddCoins(int coins) {
+		PlayerGameData data = Game.playerData;
+		data.currency += coins;
+		Game.playerData = data;
+	}
+
+	[Fact]
+	public void ShopSellsForCoinsNotForUnpaidMoneyAndItemsWorkInTheRound() {
+		StartGame();
+		AddCoins(3000);
+		MenuManager.Instance.ShowMenu(MenuManager.Menus.Shop);
+		Host.Run(0.5f);
+		List<Component> listed = GameScene.ActiveInstances(typeof(ShopItemInfo));
+		Assert.Equal(System.Array.FindAll(Game.itemData, item => item.clearedForSale).Length, listed.Count);
+
+		// Item 4 is a pack of five bought with coins.
+		ShopItemInfo pack = (ShopItemInfo)listed.Find(c => ((ShopItemInfo)c).itemInfo.id == 4);
+		pack.OnItemPressed();
+		Press("PopupDialog.OnPressConfirm");
+		Host.Run(0.2f);
+		Assert.Equal(5, Game.playerData.inventory[4]);
+		Assert.Equal(500, Game.playerData.currency);
+
+		// The coin boost is sold for money only, and the store answers unpaid.
+		ShopItemInfo boost = (ShopItemInfo)listed.Find(c => ((ShopItemInfo)c).itemInfo.id == 10);
+		boost.OnItemPressed();
+		Press("PopupDialog.OnPressConfirm");
+		Host.Run(0.5f);
+		Assert.False(Game.HasPurchasedItem(boost.itemInfo.productId));
+		Assert.True(boost.gameObject.activeSelf);
+
+		MenuManager.Instance.ShowMenu(MenuManager.Menus.Main);
+		Host.Run(0.5f);
+		Press("Menu_Main.OnClickSinglePlayer");
+		Host.Run(1f);
+		HUDItemInfo hudItem = (HUDItemInfo)GameScene.ActiveInstances(typeof(HUDItemInfo))[0];
+		Assert.Equal(4, hudItem.itemInfo.id);
+		hudItem.GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+		Press("Menu_HUD.OnScreenTouch");
+		Host.Run(0.2f);
+		Assert.Equal(4, Game.playerData.inventory[4]);
+		Assert.Equal(0.5f, Game.myShip.gravityResistance);
+	}
+
+	[Fact]
+	public void CatalogueListsLockedShipsAndUnlocksForCoins() {
+		StartGame();
+		AddCoins(600);
+		MenuManager.Instance.ShowMenu(MenuManager.Menus.ShipUnlock);
+		Host.Run(0.5f);
+		Menu_ShipUnlock catalogue = Find<Menu_ShipUnlock>();
+		List<ShipItemInfo> ships = new List<ShipItemInfo>(catalogue.GetComponentsInChildren<ShipItemInfo>(true));
+		ships.RemoveAll(info => !info.name.EndsWith("(Clone)"));
+		Assert.DoesNotContain(ships, info => info.shipInfo.id == 0);
+		Assert.Equal(3, ships[0].shipInfo.category);
+		Assert.True(ships.FindIndex(info => info.shipInfo.id == 1) < ships.FindIndex(info => info.shipInfo.id == 2));
+		ShipItemInfo cheapest = ships.Find(info => info.shipInfo.id == 1);
+		Assert.Equal(Localization.SHIP01_NAME, cheapest.nameText.text);
+		Assert.Equal(string.Empty, catalogue.GetComponentInChildren<UnityEngine.UI.Button>(true).gameObject.Search<UnityEngine.UI.Text>("STPackPriceText").text);
+
+		cheapest.OnItemPressed();
+		Press("PopupDialog.OnPressConfirm");
+		Host.Run(0.5f);
+		Assert.Contains(1, Game.playerData.unlockedShips);
+		Assert.Equal(100, Game.playerData.currency);
+		Assert.Equal(MenuManager.Menus.NewShip, CurrentMenu);
+		Assert.Equal(Localization.SHIP01_NAME, Find<Menu_NewShipMenu>().shipNameText.text);
+	}
+
+	[Fact]
+	public void NewShipRevealWalksTheShipsThenLeaves() {
+		StartGame();
+		Menu_NewShipMenu.unlockedShips = new List<int> { 2, 14 };
+		MenuManager.Instance.ShowMenu(MenuManager.Menus.NewShip);
+		Menu_NewShipMenu reveal = Find<Menu_NewShipMenu>();
+		Assert.Equal(Localization.SHIP02_NAME, reveal.shipNameText.text);
+		reveal.ShowNextShip();
+		Assert.Equal(Localization.SHIP14_NAME, reveal.shipNameText.text);
+		reveal.ShowNextShip();
+		Assert.Equal(MenuManager.Menus.Boot, CurrentMenu);
+
+		Host.Run(3f);
+		Menu_NewShipMenu.unlockedShips = new List<int> { 2 };
+		MenuManager.Instance.ShowMenu(MenuManager.Menus.NewShip);
+		reveal.ShowNextShip();
+		Assert.Equal(MenuManager.Menus.Main, CurrentMenu);
+	}
+
+	[Fact]
+	public void CreditsSlideInAndOpenTheirUrl() {
+		StartGame();
+		MenuManager.Instance.ShowMenu(MenuManager.Menus.Credits);
+		Host.Run(0.5f);
+		Menu_Credits credits = Find<Menu_Credits>();
+		Assert.Equal(new Vector2(0, -250), ((RectTransform)credits.transform).anchoredPosition);
+		credits.OnOpenUrl(Server.BaseUrl + "credits");
+		Assert.True(Logged("OpenURL " + Server.BaseUrl + "credits"));
+	}
+
+	[Fact]
+	public void PopupRunsItsActionOnceAndCloses() {
+		StartGame();
+		int runs = 0;
+		PopupDialog popup = MenuManager.Instance.ShowPopup("text", "header", null, "ok", () => runs++);
+		Assert.True(popup.gameObject.activeSelf);
+		Assert.Equal("HEADER", popup.headerText.text);
+		popup.OnPressConfirm();
+		Assert.Equal(1, runs);
+		Assert.False(popup.gameObject.activeSelf);
+		MenuManager.Instance.ShowPopup("text");
+		popup.OnPressClose();
+		Assert.Equal(1, runs);
+		Assert.False(popup.gameObject.activeSelf);
+	}
 }
