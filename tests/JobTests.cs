@@ -31,6 +31,9 @@ public class JobTests : GameTest {
 
 		MenuManager.Instance.ShowMenu(MenuManager.Menus.Leaderboard);
 		Host.Run(0.5f);
+		// The main menu finished hiding: faded out, then moved to the hidden layer.
+		Assert.Equal(0f, Find<Menu_Main>().GetComponent<CanvasGroup>().alpha);
+		Assert.Equal(Menu.inActiveLayer, Find<Menu_Main>().gameObject.layer);
 		GameScene.Key("Escape", 0.1f, false);
 		Assert.Equal(MenuManager.Menus.Main, CurrentMenu);
 
@@ -349,5 +352,168 @@ public class JobTests : GameTest {
 		popup.OnPressClose();
 		Assert.Equal(1, runs);
 		Assert.False(popup.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void EveryLanguageLoadsAndTextsAndFontsFollow() {
+		foreach (Localization.Languages language in System.Enum.GetValues(typeof(Localization.Languages))) {
+			Localization.InitializeLanguage(language);
+			Assert.Equal(language, Localization.currentLanguage);
+			foreach (Localization.Keys key in System.Enum.GetValues(typeof(Localization.Keys))) {
+				Assert.True(Localization.localizedStrings.ContainsKey((int)key), language + " " + key);
+			}
+		}
+
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentUICulture;
+		System.Globalization.CultureInfo.CurrentUICulture = new System.Globalization.CultureInfo("de-DE");
+		try {
+			StartGame();
+			Assert.Equal(Localization.Languages.German, Localization.currentLanguage);
+			Font korean = new Font("Korean");
+			Find<LocalizationSetter>().fontReplacements = new[] { new LocalizationSetter.FontReplacement { language = Localization.Languages.Korean, font = korean } };
+			GameObject sign = new GameObject("Sign");
+			sign.SetActive(false);
+			TextMesh mesh = sign.AddComponent<TextMesh>();
+			LocalizedTextMesh localizedMesh = sign.AddComponent<LocalizedTextMesh>();
+			localizedMesh.localizationKey = Localization.Keys.PLAY;
+			localizedMesh.sizeOverrrides = new[] { new LocalizedTextMesh.FontSizeOverride { language = Localization.Languages.Korean, size = 20 } };
+			sign.SetActive(true);
+			Assert.Equal(Localization.PLAY, mesh.text);
+
+			// German is the last language, so the next one wraps to the first.
+			Press("Menu_Debug.NextLanguage");
+			Assert.Equal(Localization.Languages.Korean, Localization.currentLanguage);
+			Assert.Equal("Korean", Find<Menu_Debug>().languageText.text);
+			Assert.Equal(Localization.PLAY, mesh.text);
+			Assert.Same(korean, mesh.font);
+			Assert.Equal(20, mesh.fontSize);
+			LocalizedText label = Find<LocalizedText>();
+			Assert.Equal(Localization.GetString(label.localizationKey).ToUpper(), label.GetComponent<UnityEngine.UI.Text>().text);
+			Assert.Same(korean, Find<LocalizedFont>().GetComponent<UnityEngine.UI.Text>().font);
+		} finally {
+			System.Globalization.CultureInfo.CurrentUICulture = culture;
+			Localization.InitializeLanguage(Localization.Languages.English);
+		}
+	}
+
+	[Fact]
+	public void MusicReadsRemoteFlagsAndFadesInTheShipsMusic() {
+		StartGame();
+		MusicManager music = Find<MusicManager>();
+		Assert.True(Host.RunUntil(() => music.shipMusic[1].isEnabled));
+		Host.Run(0.5f);
+		Assert.False(music.shipMusic[2].isEnabled);
+		ShipSelector.selectedShip = 1;
+		Host.Run(2.5f);
+		Assert.Same(music.shipMusic[1].clip, music.musicSource.clip);
+		Assert.True(music.musicSource.isPlaying);
+		Assert.Equal(0.5f, music.musicSource.volume, 2);
+	}
+
+	[Fact]
+	public void SavedDataIsKeptAndVersionOneScoresCarriedOver() {
+		StartGame();
+		AddCoins(1234);
+		Host.Reset();
+		StartGame();
+		Assert.Equal(1234, Game.playerData.currency);
+		Assert.Equal(2, Game.playerData.sessions);
+
+		Host.Reset();
+		PlayerPrefs.SetString("playerData", "{\"version\":1,\"currency\":7,\"unlockedShips\":[0],\"bestScore\":420,\"bestScoreShip\":3,\"bestScoreFlips\":2,\"bestScoreMiss\":1,\"bestScoreTime\":30}");
+		StartGame();
+		Assert.Equal(420, Game.playerData.GetTopScore(3));
+		Assert.Equal(2, Game.playerData.shipBestScores[3].flips);
+		Assert.Equal(2, Game.playerData.version);
+		Assert.Equal(7, Game.playerData.currency);
+	}
+
+	[Fact]
+	public void RestorePurchasesAsksTheStoreAndHidesTheButton() {
+		StartGame();
+		Menu_Main main = Find<Menu_Main>();
+		Press("Menu_Main.OnRestorePurchasesClick");
+		Assert.False(main.restorePurchaseButton.interactable);
+		Host.Run(0.5f);
+		Assert.True(Game.HasRestoredPurchases());
+		Assert.Equal(Localization.IAP_RESTORED.ToUpperInvariant(), MenuManager.Instance.popupDialog.messageText.text);
+		MenuManager.Instance.ShowMenu(MenuManager.Menus.Credits);
+		MenuManager.Instance.ShowMenu(MenuManager.Menus.Main);
+		Assert.False(main.restorePurchaseButton.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ShareTheGameLogsInThenShares() {
+		StartGame();
+		Press("Menu_Main.OnFacebookShare");
+		Assert.True(Host.RunUntil(() => Logged("FeedShare link=" + Game.AppStoreShareUrl)));
+		Assert.True(Logged(Game.AppIconUrl));
+		Host.Run(0.2f);
+		Assert.True(Menu.eventSystem.enabled);
+	}
+
+	[Fact]
+	public void DebugMenuAddsCoinsShipsAdCountAndDeletesData() {
+		StartGame();
+		Press("Menu_Debug.AddCurrency", "250");
+		Host.Run(1.2f);
+		Assert.Equal("250", MenuManager.Instance.gameLogo.GetComponentsInChildren<UnityEngine.UI.Text>(true)[0].text);
+		Press("Menu_Debug.GetAllShips");
+		Assert.Equal(Game.shipData.Length, Game.playerData.unlockedShips.Count);
+		Press("Menu_Debug.SetGameAdCount", "1");
+		Assert.Equal(1, Game.Instance.gamesBetweenAds);
+		Press("Menu_Debug.DeleteData");
+		Assert.Equal(0, Game.playerData.currency);
+		Assert.Equal(new List<int> { 0 }, Game.playerData.unlockedShips);
+	}
+
+	[Fact]
+	public void LaunchTrackerSendsTheLaunchEvent() {
+		StartGame();
+		Assert.True(Host.RunUntil(() => Logged("MeedMobile: Launch event sent")));
+		Assert.Contains("LinuxPlayer," + Game.playerData.advertisingId + ",1.0", Server.LaunchEvents);
+	}
+
+	[Fact]
+	public void IpVersionCheckPingsBothHostsAndCompletes() {
+		IPv6Detection.IsComplete = false;
+		Assert.True(Host.RunUntil(() => IPv6Detection.IsComplete, 5f));
+		Assert.True(Logged("Connection supports: " + IPv6Detection.Result) || Logged("IPv6Detection timed out"));
+	}
+
+	[Fact]
+	public void AdvertsLoadShowAndAreSkippedOnceRemoved() {
+		StartGame();
+		List<Game.AdState> states = new List<Game.AdState>();
+		Game.Instance.OnAdStateChanged += states.Add;
+		Game.Instance.ShowAdvertisement(1, false);
+		Host.Run(0.5f);
+		Assert.Equal(new[] { Game.AdState.Loading, Game.AdState.Showing, Game.AdState.Finished }, states);
+
+		UnityEngine.Purchasing.TestStore.pays = true;
+		bool bought = false;
+		Game.InitializePurchase("com.torlanex.wonkyship.disableads", (complete, sku) => bought = complete);
+		Host.Run(0.5f);
+		Assert.True(bought);
+		states.Clear();
+		Game.Instance.ShowAdvertisement(1, false);
+		Host.Run(0.5f);
+		Assert.Empty(states);
+	}
+
+	[Fact]
+	public void SpeechBubbleShowsADialogLineAndFollowsItsShip() {
+		StartGame();
+		GameObject ship = new GameObject("Talker");
+		MenuManager.Instance.ShowSpeechBubble(ship.transform, 0);
+		Host.Step();
+		GameObject bubble = MenuManager.Instance.speechBubble;
+		Assert.True(bubble.activeSelf);
+		string line = bubble.GetComponentInChildren<UnityEngine.UI.Text>().text;
+		Assert.Contains(line, Resources.Load<TextAsset>("Dialog/English").text.ToUpper());
+		Vector2 before = ((RectTransform)bubble.transform).anchoredPosition;
+		ship.transform.position += new Vector3(2f, 0f, 0f);
+		Host.Step();
+		Assert.True(((RectTransform)bubble.transform).anchoredPosition.x > before.x);
 	}
 }
