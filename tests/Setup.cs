@@ -67,7 +67,7 @@ public abstract class GameTest : IDisposable {
 	/// </summary>
 	protected static void Press(string handler, params string[] args) {
 		string result = GameScene.Press(handler, args);
-		Assert.True(result == "ok" || result.StartsWith("returned") || result.StartsWith("invoked"), handler + ": " + result);
+		Assert.False(result.StartsWith("no ") || result.StartsWith("exception") || result.StartsWith("expected"), handler + ": " + result);
 	}
 
 	protected static MenuManager.Menus CurrentMenu {

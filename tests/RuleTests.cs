@@ -1,0 +1,221 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+/// <summary>
+/// The rules, branches and error paths that the jobs rest on.
+/// </summary>
+public class RuleTests : GameTest {
+
+	private static void StartRound() {
+		StartGame();
+		Press("Menu_Main.OnClickSinglePlayer");
+		Host.Run(1f);
+	}
+
+	private static void Own(params string[] skus) {
+		PlayerGameData data = Game.playerData;
+		data.purchasedProducts.AddRange(skus);
+		Game.playerData = data;
+	}
+
+	[Fact]
+	public void FlipsMakeCombosAndNearMissesScoreOnlyInARound() {
+		StartRound();
+		Game.Instance.blackHole.pullForce = 0f;
+		Ship ship = Game.myShip;
+		ship.NearMiss(null);
+		Assert.Equal(0, Game.nearMiss);
+
+		Press("Menu_HUD.OnScreenTouch");
+		Host.Step();
+		int before = Game.score;
+		List<Game.MessageType> heard = new List<Game.MessageType>();
+		Game.Subscribe(Game.MessageType.ShipFlip, msg => heard.Add(msg.type));
+		Action turn = () => {
+			for (int i = 0; i < 4; i++) {
+				ship.mRigidbody.rotation += 100f;
+				Host.Step();
+			}
+		};
+		turn();
+		turn();
+		Assert.Equal(2, Game.flips);
+		Assert.Equal(2, Game.lastFlips.Count);
+		Assert.Equal(2, heard.Count);
+		Assert.True(Game.score >= before + 2 * Ship.FlipBonus);
+
+		// A flip long after the last one starts a new combo.
+		Host.Run(3.5f);
+		turn();
+		Assert.Equal(3, Game.flips);
+		Assert.Single(Game.lastFlips);
+
+		// An obstacle that passes through the close-call ring is a near miss.
+		GameObject rock = new GameObject("Rock");
+		rock.tag = "Obstacle";
+		rock.transform.position = ship.transform.position + new Vector3(0.9f, 0f, 0f);
+		rock.AddComponent<Rigidbody2D>().gravityScale = 0f;
+		rock.AddComponent<CircleCollider2D>().isTrigger = true;
+		Host.Step();
+		rock.transform.position += new Vector3(5f, 0f, 0f);
+		Host.Step();
+		Host.Step();
+		Assert.Equal(1, Game.nearMiss);
+		Assert.Equal(Localization.NEAR_MISS, Find<Menu_HUD>().countdownText.text);
+	}
+
+	[Fact]
+	public void ShieldTakesOneHitThenTheBoundaryEndsTheRound() {
+		StartGame();
+		PlayerGameData data = Game.playerData;
+		data.inventory[0] = 1;
+		Game.playerData = data;
+		Press("Menu_Main.OnClickSinglePlayer");
+		Host.Run(1f);
+		Game.Instance.blackHole.pullForce = 0f;
+		((HUDItemInfo)GameScene.ActiveInstances(typeof(HUDItemInfo))[0]).GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+		Press("Menu_HUD.OnScreenTouch");
+		Host.Step();
+		Host.Step();
+		Assert.Equal(0, Game.playerData.inventory[0]);
+
+		Game.myShip.photonView.RPC("Explode", PhotonTargets.All, -1);
+		Host.Step();
+		Assert.True(Game.myShip);
+		Assert.Equal(Game.GameState.Running, Game.State);
+
+		Game.myShip.mRigidbody.position = new Vector2(-7f, 0f);
+		Host.Run(0.2f);
+		Assert.Equal(Game.GameState.GameOver, Game.State);
+		Assert.Equal(MenuManager.Menus.GameOver, CurrentMenu);
+		Assert.False(Find<ShipBoundary>().GetComponent<Collider2D>().enabled);
+	}
+
+	[Fact]
+	public void MultiplayerRewardFallsByPositionAndBoostsAddUp() {
+		StartGame();
+		Own("com.torlanex.wonkyship.coinboost4x", "com.torlanex.wonkyship.coinboost2x");
+		PhotonNetwork.player.name = "ME";
+		Menu_MultiplayerResultMenu.playerWinOrder.AddRange(new[] { "ANN", "ME", "CAT" });
+		MenuManager.Instance.ShowMenu(MenuManager.Menus.MultiplayerResults);
+		Menu_MultiplayerResultMenu results = Find<Menu_MultiplayerResultMenu>();
+		Assert.Equal("+200 x6", results.playerCurrencyBonuses[1].text);
+		Assert.Equal(200 + 200 * 6, Game.playerData.currency);
+		Assert.False(results.playerPositions[3].transform.parent.gameObject.activeSelf);
+		Assert.Empty(Menu_MultiplayerResultMenu.playerWinOrder);
+	}
+
+	[Fact]
+	public void StorePaysOnlyWhenTheTestSaysSoAndPacksGrantTheirShips() {
+		StartGame();
+		List<string> answers = new List<string>();
+		Action<bool, string> answer = (complete, detail) => answers.Add(complete + " " + detail);
+		Game.InitializePurchase("no.such.product", answer);
+		Game.InitializePurchase("com.torlanex.wonkyship.shippackst", answer);
+		Host.Run(0.5f);
+		Assert.StartsWith("False", answers[0]);
+		Assert.StartsWith("False", answers[1]);
+		Assert.False(Game.HasPurchasedItem("com.torlanex.wonkyship.shippackst"));
+
+		TestStore.pays = true;
+		MenuManager.Instance.ShowMenu(MenuManager.Menus.ShipUnlock);
+		Host.Run(0.5f);
+		// The star team is the first category; its toggle shows the pack button.
+		Press("Toggle@CategoryTemplate(Clone)#0.isOn", "true");
+		Press("Button@STUnlockPack.onClick");
+		Host.Run(0.5f);
+		Assert.True(Game.HasPurchasedItem("com.torlanex.wonkyship.shippackst"));
+		foreach (int id in new[] { 17, 18, 19, 20 }) {
+			Assert.Contains(id, Game.playerData.unlockedShips);
+		}
+		Assert.Equal(MenuManager.Menus.NewShip, CurrentMenu);
+		Assert.Equal(4, Menu_NewShipMenu.unlockedShips.Count);
+	}
+
+	[Fact]
+	public void LeaderboardDropsStaleRepliesAndServerFailuresShow() {
+		StartGame();
+		Game.playerData.name = "NOBODY";
+		MenuManager.Instance.ShowMenu(MenuManager.Menus.Leaderboard);
+		Menu_Leaderboard board = Find<Menu_Leaderboard>();
+		MethodInfo reply = typeof(Menu_Leaderboard).GetMethod("OnGlobalLeaderboardCallback", BindingFlags.NonPublic | BindingFlags.Instance);
+		reply.Invoke(board, new object[] { new[] { "STALE,1" }, Guid.NewGuid() });
+		Assert.DoesNotContain("STALE", board.items[0].playerName.text);
+
+		// Paging back from the first page sends nothing.
+		board.SetPage(-1);
+		Host.Run(0.2f);
+		Assert.False(board.previousPageButton.gameObject.activeSelf);
+
+		Game.Instance.serverUrl = "http://127.0.0.1:1/";
+		Game.playerData.name = null;
+		board.ValidateInput("NEWCOMER");
+		Assert.True(Host.RunUntil(() => MenuManager.Instance.popupDialog.gameObject.activeSelf));
+		Assert.Equal(Localization.ACCOUNT_CREATE_FAILED.ToUpperInvariant(), MenuManager.Instance.popupDialog.messageText.text);
+		Assert.True(board.nameInput.interactable);
+	}
+
+	[Fact]
+	public void FailedUploadSharesTheAppIcon() {
+		StartRound();
+		Press("Menu_HUD.OnScreenTouch");
+		Assert.True(Host.RunUntil(() => CurrentMenu == MenuManager.Menus.GameOver));
+		Game.Instance.serverUrl = "http://127.0.0.1:1/";
+		Press("Menu_GameOver.ShareScoreGoogle");
+		Assert.True(Host.RunUntil(() => Logged("OpenURL https://plus.google.com/share")));
+		Assert.True(Logged(WWW.EscapeURL(Game.AppIconUrl)));
+		Assert.Equal(Localization.FB_SHARE_FAIL.ToUpperInvariant(), MenuManager.Instance.popupDialog.messageText.text);
+	}
+
+	[Fact]
+	public void LocalizationFallsBackToTheKey() {
+		Localization.InitializeLanguage(Localization.Languages.English);
+		Assert.Equal("NO_SUCH_KEY", Localization.GetString("NO_SUCH_KEY"));
+		Assert.Equal(Localization.GAME_OVER, Localization.GetString("GAME-OVER"));
+		Assert.Equal("ITEM_NAME_99", Localization.GetStringFormat("ITEM-NAME-{0}", 99));
+		Assert.Equal(Localization.ITEM_NAME_3, Localization.GetStringFormat("ITEM_NAME_{0}", 3));
+		Assert.Equal("12345", Localization.GetString(12345));
+	}
+
+	[Fact]
+	public void BestScoresKeepTheHighest() {
+		PlayerGameData data = new PlayerGameData();
+		data.AddTopScore(2, 120, 1, 1, 10);
+		data.AddTopScore(2, 120, 9, 9, 90);
+		data.AddTopScore(2, 50, 9, 9, 90);
+		data.AddTopScore(5, 340, 3, 0, 20);
+		Assert.Equal(1, data.shipBestScores[2].flips);
+		Assert.Equal(120, data.GetTopScore(2));
+		Assert.Equal(0, data.GetTopScore(7));
+		Assert.Equal(340, data.GetOverallTopScore());
+	}
+
+	[Fact]
+	public void MessagesAndDelayedActionsRunInTheirFrame() {
+		StartGame();
+		List<string> heard = new List<string>();
+		Action<Game.GameMessage> once = null;
+		once = msg => { heard.Add("once"); Game.UnSubscribe(Game.MessageType.PostScore, once); };
+		Game.Subscribe(Game.MessageType.PostScore, once);
+		Game.Subscribe(Game.MessageType.PostScore, msg => heard.Add("always"));
+		Game.BroadcastMessage(new Game.GameMessage(Game.MessageType.PostScore));
+		Game.BroadcastMessage(new Game.GameMessage(Game.MessageType.PostScore));
+		Assert.Equal(new[] { "once", "always", "always" }, heard);
+
+		GameObject owner = new GameObject("Owner");
+		int ran = 0;
+		ThreadedDelegate.ExecuteDelayed(0.5f, () => ran++, owner, false);
+		ThreadedDelegate.ExecuteDelayed(0.5f, () => ran += 10);
+		System.Threading.Tasks.Task.Run(() => ThreadedDelegate.ExecuteNextFrame(() => ran += 100)).Wait();
+		int loops = 0;
+		ThreadedDelegate.ExecuteUpdateLoop(() => ++loops < 3);
+		UnityEngine.Object.Destroy(owner);
+		Host.Run(1f);
+		Assert.Equal(110, ran);
+		Assert.Equal(3, loops);
+	}
+}
