@@ -24,10 +24,6 @@ namespace UnityEngine.Advertisements {
 		}
 
 		public static bool isSupported { get { return true; } }
-		public static bool isInitialized { get { return true; } }
-
-		public static void Initialize(string gameId, bool testMode = false) { }
-
 		public static bool IsReady(string zoneId = null) {
 			return true;
 		}

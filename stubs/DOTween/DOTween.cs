@@ -164,10 +164,6 @@ namespace DG.Tweening {
 			return TweenManager.Create(getter, setter, endValue, duration, Lerp.Int, null);
 		}
 
-		public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) {
-			return TweenManager.Create(getter, setter, endValue, duration, Lerp.Float, null);
-		}
-
 		public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration) {
 			return TweenManager.Create(getter, setter, endValue, duration, Lerp.Color, null);
 		}

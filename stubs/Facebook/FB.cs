@@ -5,8 +5,6 @@ using UnityEngine;
 
 namespace Facebook.Unity {
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
-	public delegate void InitDelegate();
-	public delegate void HideUnityDelegate(bool isUnityShown);
 
 	public interface IResult {
 		string Error { get; }
@@ -38,17 +36,10 @@ namespace Facebook.Unity {
 			Host.Resetting += () => {
 				later.Clear();
 				IsLoggedIn = false;
-				IsInitialized = false;
 			};
 		}
 
 		public static bool IsLoggedIn { get; private set; }
-		public static bool IsInitialized { get; private set; }
-
-		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null) {
-			IsInitialized = true;
-			later.Add(() => { if (onInitComplete != null) onInitComplete(); });
-		}
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null) {
 			later.Add(() => {
@@ -57,10 +48,6 @@ namespace Facebook.Unity {
 					callback(new Result { RawResult = "{\"permissions\":\"" + string.Join(",", permissions ?? new string[0]) + "\"}" });
 				}
 			});
-		}
-
-		public static void LogOut() {
-			IsLoggedIn = false;
 		}
 
 		public static void FeedShare(string toId, Uri link, string linkName, string linkCaption, string linkDescription, Uri picture, string mediaSource, FacebookDelegate<IShareResult> callback) {

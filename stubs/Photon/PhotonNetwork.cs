@@ -9,8 +9,6 @@ using UnityEngine;
 public static class PhotonNetwork {
 	public delegate void EventCallback(byte eventCode, object content, int senderId);
 	public static EventCallback OnEventCall;
-	public static bool automaticallySyncScene;
-	public static int sendRate, sendRateOnSerialize;
 
 	static readonly List<Action> later = new List<Action>();
 	static bool online, connecting, lobby, offline;
@@ -33,9 +31,7 @@ public static class PhotonNetwork {
 	static void Clear() {
 		later.Clear();
 		OnEventCall = null;
-		online = connecting = lobby = offline = automaticallySyncScene = false;
-		sendRate = 20;
-		sendRateOnSerialize = 10;
+		online = connecting = lobby = offline = false;
 		session++;
 		lastViewID = 0;
 		current = null;
@@ -73,15 +69,11 @@ public static class PhotonNetwork {
 
 	public static PhotonPlayer player { get { return local; } }
 	public static PhotonPlayer[] playerList { get { return current == null ? new[] { local } : current.players.ToArray(); } }
-	public static PhotonPlayer[] otherPlayers { get { return current == null ? new PhotonPlayer[0] : current.players.Where(p => !p.isLocal).ToArray(); } }
 	public static Room room { get { return current; } }
 	public static bool connected { get { return online || offline; } }
-	public static bool connectedAndReady { get { return online || offline; } }
 	public static bool inRoom { get { return current != null; } }
-	public static bool insideLobby { get { return lobby; } }
 	// The local client makes every room it is in, so it is always the master there.
 	public static bool isMasterClient { get { return offline || current != null; } }
-	public static double time { get { return Time.realtimeSinceStartup; } }
 
 	public static bool offlineMode {
 		get { return offline; }
@@ -193,15 +185,11 @@ public static class PhotonNetwork {
 		view.Set(0, null, null);
 		view = go.GetComponent<PhotonView>();
 		view.Set(lastViewID, owner, data);
-		var info = new object[] { new PhotonMessageInfo(local, time, view) };
+		var info = new object[] { new PhotonMessageInfo(local, Time.realtimeSinceStartup, view) };
 		foreach (var mb in go.GetComponents<UnityEngine.MonoBehaviour>()) {
 			Call(mb, "OnPhotonInstantiate", info);
 		}
 		return go;
-	}
-
-	public static void Destroy(GameObject targetGo) {
-		UnityEngine.Object.Destroy(targetGo);
 	}
 
 	public static void RPC(PhotonView view, string methodName, PhotonTargets target, bool encrypt, params object[] parameters) {

@@ -7,7 +7,6 @@ public class PhotonPlayer {
 	public string name { get; set; }
 	public int ID { get; private set; }
 	public bool isLocal { get; private set; }
-	public bool isMasterClient { get { return isLocal && PhotonNetwork.isMasterClient; } }
 	public Hashtable customProperties { get; private set; }
 
 	internal PhotonPlayer(bool isLocal, int id, string name) {
@@ -59,10 +58,7 @@ public class RoomOptions {
 	public bool IsVisible = true;
 }
 
-public class TypedLobby {
-	public static readonly TypedLobby Default = new TypedLobby();
-	public string Name = "";
-}
+public class TypedLobby { }
 
 public class RaiseEventOptions {
 	public ReceiverGroup Receivers;
@@ -91,7 +87,6 @@ public struct PhotonMessageInfo {
 public class PhotonStream {
 	readonly Queue<object> data;
 	public bool isWriting { get; private set; }
-	public bool isReading { get { return !isWriting; } }
 
 	public PhotonStream(bool write, object[] incomingData = null) {
 		isWriting = write;

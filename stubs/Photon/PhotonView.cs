@@ -10,7 +10,6 @@ public class PhotonView : Photon.MonoBehaviour {
 	public PhotonPlayer owner;
 	public object[] instantiationData;
 
-	public int ownerId { get { return owner == null ? 0 : owner.ID; } }
 	public bool isMine { get { return owner == null ? PhotonNetwork.isMasterClient : owner.isLocal; } }
 
 	internal void Set(int id, PhotonPlayer player, object[] data) {
@@ -25,7 +24,7 @@ public class PhotonView : Photon.MonoBehaviour {
 			return;
 		}
 		parameters = parameters ?? new object[0];
-		var info = new PhotonMessageInfo(PhotonNetwork.player, PhotonNetwork.time, this);
+		var info = new PhotonMessageInfo(PhotonNetwork.player, Time.realtimeSinceStartup, this);
 		bool found = false;
 		foreach (var mb in GetComponents<UnityEngine.MonoBehaviour>()) {
 			foreach (var m in mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
@@ -57,19 +56,5 @@ namespace Photon {
 		public PhotonView photonView { get { return GetComponent<PhotonView>(); } }
 	}
 
-	// The callbacks the stand-in sends, as overridable no-ops.
-	public class PunBehaviour : MonoBehaviour {
-		public virtual void OnConnectedToPhoton() { }
-		public virtual void OnFailedToConnectToPhoton(DisconnectCause cause) { }
-		public virtual void OnDisconnectedFromPhoton() { }
-		public virtual void OnJoinedLobby() { }
-		public virtual void OnPhotonRandomJoinFailed(object[] codeAndMsg) { }
-		public virtual void OnCreatedRoom() { }
-		public virtual void OnJoinedRoom() { }
-		public virtual void OnLeftRoom() { }
-		public virtual void OnPhotonPlayerConnected(PhotonPlayer newPlayer) { }
-		public virtual void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer) { }
-		public virtual void OnPhotonPlayerPropertiesChanged(object[] playerAndUpdatedProps) { }
-		public virtual void OnPhotonInstantiate(PhotonMessageInfo info) { }
-	}
+	public class PunBehaviour : MonoBehaviour { }
 }

@@ -2,7 +2,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Runtime.InteropServices;
 
 namespace UnityEngine {
 	public static class Screen {
@@ -26,10 +25,6 @@ namespace UnityEngine {
 			}
 		}
 		public static RuntimePlatform platform => Host.platform;
-		public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
-		public static bool isEditor => false;
-		public static bool isPlaying => true;
-		public static string version => "1.0";
 		public static int targetFrameRate { get; set; } = -1;
 		public static NetworkReachability internetReachability => Host.internetReachability;
 		public static SystemLanguage systemLanguage {
@@ -64,7 +59,6 @@ namespace UnityEngine {
 
 	public static class Debug {
 		static readonly object gate = new object();
-		public static bool isDebugBuild => true;
 		public static void Log(object message) => Write(LogType.Log, message, "");
 		public static void Log(object message, Object context) => Log(message);
 		public static void LogWarning(object message) => Write(LogType.Warning, message, "");
@@ -74,10 +68,7 @@ namespace UnityEngine {
 		public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
 		public static void LogException(Exception exception, Object context) => LogException(exception);
 		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-		public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-		public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0, bool depthTest = true) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0, bool depthTest = true) { }
 
 		static void Write(LogType type, object message, string stackTrace) {
 			string text = message == null ? "Null" : message.ToString();
@@ -97,27 +88,18 @@ namespace UnityEngine {
 		}
 		public static string deviceModel => "Headless PC";
 		public static string deviceName => Environment.MachineName;
-		public static string operatingSystem => RuntimeInformation.OSDescription;
 	}
 
 	public struct LayerMask {
-		public int value;
-		public static implicit operator int(LayerMask m) => m.value;
-		public static implicit operator LayerMask(int v) => new LayerMask { value = v };
 		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "UI_Disabled" };
 		public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
-		public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] ?? "" : "";
-		public static int GetMask(params string[] layerNames) { int m = 0; foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
 	}
 
 	public static class Random {
 		static System.Random rng = new System.Random();
-		public static void InitState(int seed) => rng = new System.Random(seed);
-		public static int seed { set => InitState(value); }
 		public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
 		public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
 		public static float value => (float)rng.NextDouble();
-		public static Vector2 insideUnitCircle { get { Vector2 v; do v = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; } }
 		public static Vector3 insideUnitSphere { get { Vector3 v; do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; } }
 	}
 }

@@ -7,7 +7,6 @@ namespace UnityEngine {
 
 	public sealed class Coroutine : YieldInstruction {
 		internal MonoBehaviour owner;
-		internal IEnumerator root;
 		internal string methodName;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;
@@ -33,6 +32,5 @@ namespace UnityEngine {
 	public class AsyncOperation : YieldInstruction {
 		internal volatile bool done;
 		public bool isDone => done;
-		public float progress => done ? 1 : 0;
 	}
 }

@@ -112,9 +112,6 @@ namespace UnityEngine {
 				if (m != null && EnsureStarted(mb)) Call(mb, m);
 			}
 		}
-		internal static void CallAll(Func<ScriptMethods, MethodInfo> pick) {
-			foreach (MonoBehaviour mb in behaviours.ToArray()) if (mb.live && !mb.destroyed) Call(mb, pick(ScriptMethods.For(mb.GetType())));
-		}
 
 		// ---- destroy ----
 		internal static void QueueDestroy(Object o, float t) => destroyQueue.Add((o, Time.t + t));
@@ -161,7 +158,6 @@ namespace UnityEngine {
 			invokes.Add(new InvokeEntry { mb = mb, name = name, time = Time.t + time, rate = rate });
 		}
 		internal static void CancelInvoke(MonoBehaviour mb, string name) => invokes.RemoveAll(i => i.mb == (object)mb && (name == null || i.name == name));
-		internal static bool IsInvoking(MonoBehaviour mb, string name) => invokes.Exists(i => i.mb == (object)mb && (name == null || i.name == name));
 		internal static void RunInvokes() {
 			foreach (InvokeEntry i in invokes.ToArray()) {
 				for (int n = 0; n < 100 && Time.Reached(i.time) && invokes.Contains(i); n++) {
@@ -181,7 +177,7 @@ namespace UnityEngine {
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { owner = mb, root = routine, methodName = methodName };
+			var co = new Coroutine { owner = mb, methodName = methodName };
 			co.stack.Push(routine);
 			coroutines.Add(co);
 			Advance(co);
@@ -236,7 +232,6 @@ namespace UnityEngine {
 			}
 			inEndOfFrame = false;
 		}
-		internal static bool HasCoroutines => coroutines.Count > 0;
 
 		// ---- find ----
 		internal static IEnumerable<Object> FindAll(Type type, bool firstOnly) {

@@ -40,7 +40,6 @@ namespace UnityEngine {
 		byte[] data = new byte[0];
 
 		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) {
 			this.url = url;
 			try {
@@ -52,14 +51,11 @@ namespace UnityEngine {
 			} catch (Exception e) { err = e.Message; done = true; }
 		}
 		public string url { get; }
-		public bool isDone => done;
 		public string error => done ? err : null;
-		public byte[] bytes => done ? data : new byte[0];
 		public string text => done ? Encoding.UTF8.GetString(data) : "";
 		public override bool keepWaiting => !done;
 		public void Dispose() { }
 		public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
-		public static string UnEscapeURL(string s) => WebUtility.UrlDecode(s);
 	}
 
 	public sealed class Ping {
@@ -81,15 +77,12 @@ namespace UnityEngine {
 		public string ip { get; }
 		public bool isDone => done;
 		public int time => done ? ms : -1;
-		public void DestroyPing() { }
 	}
 }
 
 namespace UnityEngine.Experimental.Networking {
 	public class DownloadHandler {
 		internal byte[] bytes = new byte[0];
-		public byte[] data => bytes;
-		public string text => Encoding.UTF8.GetString(bytes);
 	}
 
 	public class UnityWebRequest : IDisposable {
@@ -102,7 +95,6 @@ namespace UnityEngine.Experimental.Networking {
 		public long responseCode { get; private set; }
 		public bool isError { get; private set; }
 		public string error { get; private set; }
-		public bool isDone => op != null && op.isDone;
 
 		public AsyncOperation Send() {
 			if (op != null) return op;
@@ -118,7 +110,6 @@ namespace UnityEngine.Experimental.Networking {
 			} catch (Exception e) { isError = true; error = e.Message; op.done = true; }
 			return op;
 		}
-		public AsyncOperation SendWebRequest() => Send();
 		public void Dispose() { }
 	}
 }

@@ -10,8 +10,6 @@ namespace UnityEngine {
 		float inertiaValue = -1;
 		internal Vector2 force;
 		internal float torque;
-		Vector2? movePosition;
-		float? moveRotation;
 
 		public Vector2 position {
 			get => transform.position;
@@ -41,12 +39,8 @@ namespace UnityEngine {
 			Vector2 r = pos - worldCenterOfMass;
 			AddTorque(r.x * f.y - r.y * f.x, mode);
 		}
-		public void MovePosition(Vector2 p) => movePosition = p;
-		public void MoveRotation(float angle) => moveRotation = angle;
 
 		internal void Integrate(float dt) {
-			if (movePosition.HasValue) { position = movePosition.Value; movePosition = null; }
-			if (moveRotation.HasValue) { rotation = moveRotation.Value; moveRotation = null; }
 			if (!isKinematic) {
 				velocity += (Physics2D.gravity * gravityScale + force / mass) * dt;
 				velocity *= 1f / (1f + drag * dt);
@@ -70,7 +64,6 @@ namespace UnityEngine {
 				return new Bounds(new Vector3(c.x, c.y, transform.position.z), new Vector3(e.x * 2, e.y * 2, 0));
 			}
 		}
-		public bool OverlapPoint(Vector2 p) => Physics2D.Contains(this, p);
 		internal Vector2 WorldCenter() => transform.TransformPoint(offset);
 		internal abstract Vector2 WorldExtents();
 	}
@@ -105,8 +98,6 @@ namespace UnityEngine {
 		public Collider2D otherCollider { get; internal set; }
 		public Rigidbody2D rigidbody { get; internal set; }
 		public Rigidbody2D otherRigidbody { get; internal set; }
-		public GameObject gameObject => collider.gameObject;
-		public Transform transform => collider.transform;
 		public Vector2 relativeVelocity { get; internal set; }
 		public ContactPoint2D[] contacts { get; internal set; }
 	}
@@ -225,11 +216,6 @@ namespace UnityEngine {
 				float rb = Mathf.Abs(Vector2.Dot(bx, axis)) * hb.x + Mathf.Abs(Vector2.Dot(by, axis)) * hb.y;
 				if (Mathf.Abs(Vector2.Dot(d, axis)) >= h + rb) return true;
 			}
-			return false;
-		}
-		internal static bool Contains(Collider2D c, Vector2 p) {
-			if (c is CircleCollider2D cc) return (p - cc.WorldCenter()).sqrMagnitude <= cc.WorldRadius() * cc.WorldRadius();
-			if (c is BoxCollider2D b) return (Closest(b, p) - p).sqrMagnitude < 1e-10f;
 			return false;
 		}
 	}

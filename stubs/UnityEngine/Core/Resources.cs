@@ -32,13 +32,9 @@ namespace UnityEngine {
 		internal static void Reload() { lock (gate) store = null; }
 
 		public static int GetInt(string key, int defaultValue = 0) { lock (gate) return Data.ints.TryGetValue(key, out int v) ? v : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0) { lock (gate) return Data.floats.TryGetValue(key, out float v) ? v : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { lock (gate) return Data.strings.TryGetValue(key, out string v) ? v : defaultValue; }
 		public static void SetInt(string key, int value) { lock (gate) { Remove(key); Data.ints[key] = value; Write(); } }
-		public static void SetFloat(string key, float value) { lock (gate) { Remove(key); Data.floats[key] = value; Write(); } }
 		public static void SetString(string key, string value) { lock (gate) { Remove(key); Data.strings[key] = value ?? ""; Write(); } }
-		public static bool HasKey(string key) { lock (gate) return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key); }
-		public static void DeleteKey(string key) { lock (gate) { Remove(key); Write(); } }
 		public static void DeleteAll() { lock (gate) { store = new Store(); Write(); } }
 		public static void Save() { lock (gate) { _ = Data; Write(); } }
 		static void Remove(string key) { Data.ints.Remove(key); Data.floats.Remove(key); Data.strings.Remove(key); }
@@ -49,7 +45,6 @@ namespace UnityEngine {
 		public TextAsset() : this("") { }
 		public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
 		internal TextAsset(string name, byte[] bytes) { this.name = name; data = bytes; }
-		public byte[] bytes => (byte[])data.Clone();
 		public string text {
 			get {
 				int skip = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF ? 3 : 0;
@@ -61,7 +56,6 @@ namespace UnityEngine {
 
 	public static class Resources {
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-		public static Object Load(string path) => Load(path, typeof(Object));
 		public static Object Load(string path, Type systemTypeInstance) {
 			if (Host.prefabs.TryGetValue(path, out GameObject prefab) && prefab && systemTypeInstance.IsAssignableFrom(typeof(GameObject))) return prefab;
 			if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;

@@ -18,7 +18,6 @@ namespace UnityEngine {
 			base.width = width; base.height = height; this.format = format;
 			pixels = new Color32[width * height];
 		}
-		public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
 		// Nothing is rendered, so the screen reads as opaque black.
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) {

@@ -9,13 +9,8 @@ namespace UnityEngine {
 		internal static bool inFixed;
 		public static float time => (float)(inFixed ? fixedT : t);
 		public static float deltaTime => inFixed ? fixedDeltaTime : dt;
-		public static float smoothDeltaTime => dt;
-		public static float unscaledTime => (float)unscaled;
-		public static float unscaledDeltaTime => unscaledDt;
-		public static float fixedTime => (float)fixedT;
 		public static float fixedDeltaTime { get; set; } = 1f / 60f;
 		public static float realtimeSinceStartup => (float)realtime;
-		public static float timeSinceLevelLoad => (float)t;
 		public static int frameCount => frames;
 		public static float timeScale { get; set; } = 1f;
 		// Scheduled times count as reached within a hair, so float rounding never slips a frame.
@@ -26,10 +21,6 @@ namespace UnityEngine {
 	public struct Touch {
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 rawPosition { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 		public float pressure { get; set; }
 		public float maximumPossiblePressure { get; set; }
@@ -45,7 +36,6 @@ namespace UnityEngine {
 		static bool mouseNow, mouseBefore;
 
 		public static bool GetKey(KeyCode key) => now.Contains(key);
-		public static bool GetKeyDown(KeyCode key) => now.Contains(key) && !before.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => !now.Contains(key) && before.Contains(key);
 		public static float GetAxis(string axisName) {
 			if (axes.TryGetValue(axisName, out float v)) return v;
@@ -53,16 +43,10 @@ namespace UnityEngine {
 			if (axisName == "Vertical") return (Key(KeyCode.UpArrow, KeyCode.W) ? 1 : 0) - (Key(KeyCode.DownArrow, KeyCode.S) ? 1 : 0);
 			return 0;
 		}
-		public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 		static bool Key(KeyCode a, KeyCode b) => now.Contains(a) || now.Contains(b);
-		public static bool GetMouseButton(int button) => button == 0 && mouseNow;
 		public static bool GetMouseButtonDown(int button) => button == 0 && mouseNow && !mouseBefore;
-		public static bool GetMouseButtonUp(int button) => button == 0 && !mouseNow && mouseBefore;
-		public static Vector3 mousePosition => mouse;
 		public static int touchCount => touchList.Length;
-		public static Touch[] touches => (Touch[])touchList.Clone();
 		public static Touch GetTouch(int index) => touchList[index];
-		public static bool touchSupported => true;
 		public static bool touchPressureSupported => true;
 		public static bool multiTouchEnabled { get; set; } = true;
 

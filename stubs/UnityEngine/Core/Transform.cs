@@ -12,7 +12,6 @@ namespace UnityEngine {
 		public Vector3 localPosition { get => localPos; set => localPos = value; }
 		public Quaternion localRotation { get => localRot; set => localRot = value; }
 		public Vector3 localScale { get => localScl; set => localScl = value; }
-		public Vector3 localEulerAngles { get => localRot.eulerAngles; set => localRot = Quaternion.Euler(value); }
 		public Vector3 position {
 			get => parentTr == null ? localPos : parentTr.TransformPoint(localPos);
 			set => localPos = parentTr == null ? value : parentTr.InverseTransformPoint(value);
@@ -25,7 +24,6 @@ namespace UnityEngine {
 		public Vector3 lossyScale => parentTr == null ? localScl : Vector3.Scale(parentTr.lossyScale, localScl);
 		public Vector3 up => rotation * Vector3.up;
 		public Vector3 right => rotation * Vector3.right;
-		public Vector3 forward => rotation * Vector3.forward;
 
 		public Vector3 TransformPoint(Vector3 p) {
 			Vector3 v = localPos + localRot * Vector3.Scale(localScl, p);
@@ -37,14 +35,10 @@ namespace UnityEngine {
 			return new Vector3(Div(v.x, localScl.x), Div(v.y, localScl.y), Div(v.z, localScl.z));
 		}
 		static float Div(float a, float b) => b == 0 ? 0 : a / b;
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
 		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) {
 			Quaternion q = Quaternion.Euler(eulers);
 			if (relativeTo == Space.Self) localRot = localRot * q; else rotation = q * rotation;
 		}
-		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
-		public void Translate(Vector3 t, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? rotation * t : t;
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
 
 		public Transform parent { get => parentTr; set => SetParent(value, true); }
 		public Transform root { get { Transform t = this; while (t.parentTr != null) t = t.parentTr; return t; } }
@@ -82,7 +76,6 @@ namespace UnityEngine {
 			var l = parentTr.children; l.Remove(this);
 			l.Insert(Mathf.Clamp(index, 0, l.Count), this);
 		}
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
 		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
@@ -117,18 +110,6 @@ namespace UnityEngine {
 		public Vector2 anchoredPosition {
 			get => (Vector2)localPosition - AnchorReference();
 			set { Vector2 v = value + AnchorReference(); localPosition = new Vector3(v.x, v.y, localPosition.z); }
-		}
-		public Vector3 anchoredPosition3D {
-			get { Vector2 a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
-			set { anchoredPosition = value; localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
-		}
-		public Vector2 offsetMin {
-			get => anchoredPosition - Vector2.Scale(sizeDelta, pivot);
-			set { Vector2 d = value - offsetMin; sizeDelta -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - pivot); }
-		}
-		public Vector2 offsetMax {
-			get => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot);
-			set { Vector2 d = value - offsetMax; sizeDelta += d; anchoredPosition += Vector2.Scale(d, pivot); }
 		}
 		internal override void CopyValues(Transform src) {
 			base.CopyValues(src);

@@ -7,7 +7,7 @@ namespace UnityEngine {
 	public class AudioSource : Behaviour {
 		bool playing;
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f;
+		public float volume = 1f;
 		public bool mute, loop;
 		// Every PlayOneShot call that played, oldest first (for tests).
 		public readonly List<(AudioClip clip, float volume)> oneShots = new List<(AudioClip, float)>();
@@ -15,9 +15,6 @@ namespace UnityEngine {
 		public bool isPlaying => playing && isActiveAndEnabled;
 		// As in the engine, a disabled or inactive source does not play.
 		public void Play() { if (isActiveAndEnabled) playing = clip != null; }
-		public void Stop() => playing = false;
-		public void Pause() => playing = false;
-		public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
 		public void PlayOneShot(AudioClip clip, float volumeScale) { if (isActiveAndEnabled && clip != null) oneShots.Add((clip, volumeScale)); }
 	}
 }

@@ -13,7 +13,6 @@ namespace UnityEngine {
 	}
 
 	public static class GUILayout {
-		public static void BeginArea(Rect screenRect) { }
 		public static void BeginArea(Rect screenRect, GUIStyle style) { }
 		public static void EndArea() { }
 		public static void Label(string text, params GUILayoutOption[] options) { }

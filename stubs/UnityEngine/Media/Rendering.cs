@@ -27,22 +27,13 @@ namespace UnityEngine {
 			float h = orthographicSize * 2f;
 			return new Vector3((p.x - c.x) / (h * aspect) + 0.5f, (p.y - c.y) / h + 0.5f, p.z - c.z);
 		}
-		public Vector3 ViewportToWorldPoint(Vector3 v) {
-			Vector3 c = transform.position;
-			float h = orthographicSize * 2f;
-			return new Vector3(c.x + (v.x - 0.5f) * h * aspect, c.y + (v.y - 0.5f) * h, c.z + v.z);
-		}
 		public Vector3 WorldToScreenPoint(Vector3 p) {
 			Vector3 v = WorldToViewportPoint(p);
 			return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
 		}
-		public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(new Vector3(s.x / Screen.width, s.y / Screen.height, s.z));
 	}
 
-	public class Light : Behaviour {
-		public Color color = Color.white;
-		public float intensity = 1f;
-	}
+	public class Light : Behaviour { }
 
 	public class Renderer : Component {
 		// Marks the material this renderer made for itself; not copied by Instantiate, so a copy makes its own on first use.
@@ -86,19 +77,15 @@ namespace UnityEngine {
 			name = source.name + " (Instance)";
 		}
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-		public Texture mainTexture { get => props["_MainTex"] as Texture; set => props["_MainTex"] = value; }
 		public bool HasProperty(string name) => props.ContainsKey(name);
 		public void SetColor(string name, Color value) => props[name] = value;
 		public Color GetColor(string name) => props.TryGetValue(name, out object v) && v is Color c ? c : default;
-		public void SetFloat(string name, float value) => props[name] = value;
-		public float GetFloat(string name) => props.TryGetValue(name, out object v) && v is float f ? f : 0f;
 	}
 
 	public enum ParticleSystemSimulationSpace { Local, World, Custom }
 
 	public class ParticleSystem : Component {
 		ParticleSystemSimulationSpace space;
-		bool playing;
 		// Like the engine's modules: a handle whose setters write through to the system.
 		public struct MainModule {
 			readonly ParticleSystem ps;
@@ -106,10 +93,6 @@ namespace UnityEngine {
 			public ParticleSystemSimulationSpace simulationSpace { get => ps.space; set => ps.space = value; }
 		}
 		public MainModule main => new MainModule(this);
-		public bool isPlaying => playing;
-		public void Play(bool withChildren = true) { foreach (ParticleSystem p in Systems(withChildren)) p.playing = true; }
-		public void Stop(bool withChildren = true) { foreach (ParticleSystem p in Systems(withChildren)) p.playing = false; }
-		ParticleSystem[] Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
 	}
 
 	public class TextMesh : Component {
@@ -142,8 +125,6 @@ namespace UnityEngine {
 
 	public class Canvas : Behaviour {
 		public RenderMode renderMode;
-		public int sortingOrder;
-		public Camera worldCamera;
 	}
 
 	public class CanvasGroup : Behaviour {
@@ -154,11 +135,6 @@ namespace UnityEngine {
 	// Holds the alpha and colour that a graphic's cross-fades set.
 	public class CanvasRenderer : Component {
 		Color color = Color.white;
-		public Color GetColor() => color;
-		public void SetColor(Color value) => color = value;
-		public float GetAlpha() => color.a;
 		public void SetAlpha(float alpha) => color.a = alpha;
 	}
-
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 }

@@ -17,7 +17,6 @@ namespace UnityEngine.EventSystems {
 			set { systems.Remove(value); if (value) systems.Insert(0, value); }
 		}
 		public GameObject currentSelectedGameObject { get; private set; }
-		public bool alreadySelecting => selecting;
 
 		protected virtual void OnEnable() { if (!systems.Contains(this)) systems.Add(this); }
 		protected virtual void OnDisable() => systems.Remove(this);
@@ -43,14 +42,12 @@ namespace UnityEngine.EventSystems {
 	}
 
 	public class PointerEventData : BaseEventData {
-		public Vector2 position, delta, pressPosition;
+		public Vector2 position, delta;
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 	}
 
 	public interface IEventSystemHandler { }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
 	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }

@@ -6,51 +6,35 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI {
 	public abstract class Graphic : UIBehaviour {
 		public virtual Color color { get; set; } = Color.white;
-		public bool raycastTarget = true;
 		public RectTransform rectTransform => transform as RectTransform;
 		public CanvasRenderer canvasRenderer {
 			get { var r = GetComponent<CanvasRenderer>(); return r ? r : gameObject.AddComponent<CanvasRenderer>(); }
 		}
 		// No rendering: the fades reach their end at once on the canvas renderer.
 		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => canvasRenderer.SetAlpha(alpha);
-		public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) {
-			if (!useAlpha) targetColor.a = canvasRenderer.GetAlpha();
-			canvasRenderer.SetColor(targetColor);
-		}
 	}
 
 	public abstract class MaskableGraphic : Graphic { }
 
 	public class Image : MaskableGraphic {
-		public enum Type { Simple, Sliced, Tiled, Filled }
 		Sprite overrideSpr;
-		float fill = 1f;
 		public Sprite sprite;
-		public Type type;
 		public Sprite overrideSprite { get => overrideSpr != null ? overrideSpr : sprite; set => overrideSpr = value; }
-		public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
 		public virtual void SetNativeSize() { }
 	}
 
 	public class RawImage : MaskableGraphic {
 		public Texture texture;
-		public Rect uvRect = new Rect(0, 0, 1, 1);
 	}
 
 	public class Text : MaskableGraphic {
 		string content = "";
 		public Font font;
 		public int fontSize = 14;
-		public TextAnchor alignment;
 		public virtual string text { get => content; set => content = value ?? ""; }
-		// Plain estimates: about 0.55 em per character of the longest line, 1.15 em per line.
-		public float preferredWidth { get { int w = 0; foreach (string l in content.Split('\n')) w = Math.Max(w, l.Length); return w * fontSize * 0.55f; } }
-		public float preferredHeight => content.Length == 0 ? 0 : content.Split('\n').Length * fontSize * 1.15f;
 	}
 
 	public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler {
-		static Selectable selectedWithoutSystem;
-		static Selectable() { Host.Resetting += () => selectedWithoutSystem = null; }
 		Graphic target;
 		public bool interactable = true;
 		// Found on the same object when not set, as the engine does when the component is set up.
@@ -67,15 +51,6 @@ namespace UnityEngine.UI {
 				}
 			}
 			return true;
-		}
-		// Selects through the current event system; without one, the last selected one is deselected here.
-		public virtual void Select() {
-			EventSystem es = EventSystem.current;
-			if (es) { es.SetSelectedGameObject(gameObject); return; }
-			if (selectedWithoutSystem == this) return;
-			if (selectedWithoutSystem) selectedWithoutSystem.OnDeselect(null);
-			selectedWithoutSystem = this;
-			OnSelect(null);
 		}
 		public virtual void OnSelect(BaseEventData eventData) { }
 		public virtual void OnDeselect(BaseEventData eventData) { }
@@ -122,15 +97,12 @@ namespace UnityEngine.UI {
 	}
 
 	public class LayoutElement : UIBehaviour {
-		public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
-		public bool ignoreLayout;
+		public float preferredWidth = -1, preferredHeight = -1;
 	}
 
 	public abstract class LayoutGroup : UIBehaviour { }
 
-	public class GridLayoutGroup : LayoutGroup {
-		public Vector2 cellSize = new Vector2(100, 100), spacing;
-	}
+	public class GridLayoutGroup : LayoutGroup { }
 
 	public class CanvasScaler : UIBehaviour {
 		public Vector2 referenceResolution = new Vector2(800, 600);
