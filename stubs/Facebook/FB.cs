@@ -23,26 +23,14 @@ namespace Facebook.Unity {
 	}
 
 	public static class FB {
-		static readonly List<Action> later = new List<Action>();
-
 		static FB() {
-			Host.Updating += () => {
-				var due = later.ToArray();
-				later.Clear();
-				foreach (var a in due) {
-					a();
-				}
-			};
-			Host.Resetting += () => {
-				later.Clear();
-				IsLoggedIn = false;
-			};
+			Host.Resetting += () => IsLoggedIn = false;
 		}
 
 		public static bool IsLoggedIn { get; private set; }
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null) {
-			later.Add(() => {
+			Host.Later(() => {
 				IsLoggedIn = true;
 				if (callback != null) {
 					callback(new Result { RawResult = "{\"permissions\":\"" + string.Join(",", permissions ?? new string[0]) + "\"}" });
@@ -52,7 +40,7 @@ namespace Facebook.Unity {
 
 		public static void FeedShare(string toId, Uri link, string linkName, string linkCaption, string linkDescription, Uri picture, string mediaSource, FacebookDelegate<IShareResult> callback) {
 			Debug.Log("FeedShare link=" + link + " title=" + linkName + " description=" + (linkCaption + " " + linkDescription).Trim() + " picture=" + picture);
-			later.Add(() => { if (callback != null) callback(new Result { RawResult = "{}" }); });
+			Host.Later(() => { if (callback != null) callback(new Result { RawResult = "{}" }); });
 		}
 	}
 }

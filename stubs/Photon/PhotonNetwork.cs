@@ -10,7 +10,6 @@ public static class PhotonNetwork {
 	public delegate void EventCallback(byte eventCode, object content, int senderId);
 	public static EventCallback OnEventCall;
 
-	static readonly List<Action> later = new List<Action>();
 	static bool online, connecting, lobby, offline;
 	static int session, lastViewID;
 	static Room current;
@@ -18,18 +17,10 @@ public static class PhotonNetwork {
 
 	static PhotonNetwork() {
 		Clear();
-		Host.Updating += () => {
-			var due = later.ToArray();
-			later.Clear();
-			foreach (var a in due) {
-				try { a(); } catch (Exception e) { Debug.LogException(e); }
-			}
-		};
 		Host.Resetting += Clear;
 	}
 
 	static void Clear() {
-		later.Clear();
 		OnEventCall = null;
 		online = connecting = lobby = offline = false;
 		session++;
@@ -41,7 +32,7 @@ public static class PhotonNetwork {
 	// Runs on a later frame, unless the session (connection, room) it belongs to has ended by then.
 	internal static void Later(Action a) {
 		int s = session;
-		later.Add(() => { if (s == session) a(); });
+		Host.Later(() => { if (s == session) a(); });
 	}
 
 	// A callback goes as a message to every active MonoBehaviour that has a method of that name.

@@ -88,7 +88,7 @@ namespace UnityEngine.Purchasing {
 	public static class UnityPurchasing {
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder) {
 			var store = new Store(listener, builder.products);
-			TestStore.later.Add(() => listener.OnInitialized(store, store));
+			Host.Later(() => listener.OnInitialized(store, store));
 		}
 	}
 
@@ -96,18 +96,8 @@ namespace UnityEngine.Purchasing {
 	public static class TestStore {
 		public static bool pays;
 		public static Dictionary<string, string> prices = new Dictionary<string, string>();
-		internal static readonly List<Action> later = new List<Action>();
-
 		static TestStore() {
-			Host.Updating += () => {
-				var due = later.ToArray();
-				later.Clear();
-				foreach (var a in due) {
-					a();
-				}
-			};
 			Host.Resetting += () => {
-				later.Clear();
 				pays = false;
 				prices.Clear();
 			};
@@ -132,7 +122,7 @@ namespace UnityEngine.Purchasing {
 		}
 
 		public void InitiatePurchase(Product product) {
-			TestStore.later.Add(() => {
+			Host.Later(() => {
 				if (product == null || !TestStore.pays) {
 					listener.OnPurchaseFailed(product, product == null ? PurchaseFailureReason.ProductUnavailable : PurchaseFailureReason.PaymentDeclined);
 					return;
@@ -151,7 +141,7 @@ namespace UnityEngine.Purchasing {
 		}
 
 		public void RestoreTransactions(Action<bool> callback) {
-			TestStore.later.Add(() => { if (callback != null) callback(true); });
+			Host.Later(() => { if (callback != null) callback(true); });
 		}
 	}
 }

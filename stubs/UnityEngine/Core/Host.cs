@@ -14,6 +14,7 @@ namespace UnityEngine {
 		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 		internal static int pendingBackground;
+		static readonly List<Action> later = new List<Action>();
 		static bool needInit = true;
 		static double fixedAccum;
 
@@ -40,6 +41,9 @@ namespace UnityEngine {
 			Engine.RunPhase(m => m.Update);
 			Engine.RunInvokes();
 			Engine.RunCoroutines(false);
+			Action[] due = later.ToArray();
+			later.Clear();
+			foreach (Action a in due) Engine.Safe(a);
 			Engine.Safe(() => Updating?.Invoke());
 			Engine.RunPhase(m => m.LateUpdate);
 			Engine.RunCoroutines(true);
@@ -80,9 +84,13 @@ namespace UnityEngine {
 			internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			PlayerPrefs.Reload();
 			fixedAccum = 0;
+			later.Clear();
 			needInit = true;
 			Resetting?.Invoke();
 		}
+
+		// What a stand-in service answers on the next frame, as the real one answers later.
+		internal static void Later(Action action) => later.Add(action);
 
 		public static void SetKey(KeyCode key, bool down) { if (down) Input.held.Add(key); else Input.held.Remove(key); }
 		public static void SetAxis(string name, float value) => Input.axes[name] = value;
