@@ -218,4 +218,30 @@ public class RuleTests : GameTest {
 		Assert.Equal(110, ran);
 		Assert.Equal(3, loops);
 	}
+
+	[Fact]
+	public void DangerDoublesTheScoreAndAsteroidsComeAfterAnAlert() {
+		StartRound();
+		Game.Instance.blackHole.pullForce = 0f;
+		Press("Menu_HUD.OnScreenTouch");
+		Host.Step();
+		Game.myShip.mRigidbody.position = new Vector2(0f, -2f);
+		Host.Run(0.5f);
+		int before = Game.score;
+		Host.Run(1f);
+		Assert.True(Game.Instance.blackHole.inDanger);
+		Assert.InRange(Game.score - before, 19, 21);
+		Assert.Equal(Localization.DANGER + " 2x", Find<Menu_HUD>().scoreMultiplier.text);
+
+		Game.myShip.mRigidbody.position = new Vector2(0f, 2f);
+		Host.Run(0.5f);
+		Assert.False(Game.Instance.blackHole.inDanger);
+		Menu_HUD hud = Find<Menu_HUD>();
+		Assert.True(Host.RunUntil(() => hud.warningImage.transform.localScale.x > 0f));
+		Assert.Null(Find<Obstacle>());
+		Assert.True(Host.RunUntil(() => Find<Obstacle>() != null));
+		Find<Obstacle>().transform.position = Game.myShip.transform.position;
+		Host.Run(0.2f);
+		Assert.Equal(MenuManager.Menus.GameOver, CurrentMenu);
+	}
 }
