@@ -566,10 +566,9 @@ public class Game : MonoBehaviour, IStoreListener {
 		yield return www;
 
 		string error = www.error;
-		string text = string.IsNullOrEmpty(error) ? www.text : null;
 		if (string.IsNullOrEmpty(error)) {
 			try {
-				onResult(text);
+				onResult(www.text);
 				yield break;
 			} catch (FormatException e) {
 				error = e.Message;

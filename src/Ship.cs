@@ -14,7 +14,7 @@ public class Ship : GravityObject {
 
 	public float thrust = 6f;
 	public float thrusterOffset = 0.5f;
-	public float turnTorque = 40f;
+	public float turnTorque = 8f;
 	public float angularDamping = 0.6f;
 	public float pointsPerSecond = 10f;
 	public float flipComboTime = 3f;
@@ -84,7 +84,7 @@ public class Ship : GravityObject {
 		if (right > 0f) {
 			mRigidbody.AddForceAtPosition(up * force * right, mRigidbody.position + side * thrusterOffset);
 		}
-		mRigidbody.AddTorque((right - left) * turnTorque * data.spin * 0.2f);
+		mRigidbody.AddTorque((right - left) * turnTorque * data.spin);
 		mRigidbody.angularVelocity *= Mathf.Clamp01(1f - angularDamping * data.stability * Time.fixedDeltaTime);
 
 		for (int i = 0; i < parts.Length; i++) {

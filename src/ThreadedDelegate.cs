@@ -54,6 +54,7 @@ public class ThreadedDelegate : MonoBehaviour {
 
 	public static void ExecuteNextFrame(Action action) {
 		queuedActions.EnqueueSafe(action);
+		// The runner is made on the main thread; other threads' actions wait for it.
 		if (mInstance == null && System.Threading.Thread.CurrentThread.ManagedThreadId == mainThreadId) {
 			mInstance = Instance;
 		}
@@ -90,8 +91,7 @@ public class ThreadedDelegate : MonoBehaviour {
 				Debug.LogException(e);
 			}
 			if (!keep) {
-				updateLoops.Remove(loop);
-				i--;
+				updateLoops.RemoveAt(i--);
 			}
 		}
 	}

@@ -124,7 +124,7 @@ public class JobTests : GameTest {
 
 		Press("Menu_GameOver.ShareScoreTwitter");
 		Assert.True(Host.RunUntil(() => Logged("OpenURL https://twitter.com/intent/tweet")));
-		Assert.True(Logged(System.Uri.EscapeDataString(Server.BaseUrl + "images/")) || Logged(WWW.EscapeURL(Server.BaseUrl + "images/")));
+		Assert.True(Logged(WWW.EscapeURL(Server.BaseUrl + "images/")));
 
 		Press("Menu_GameOver.RateGameClick");
 		Assert.True(Logged("OpenURL " + Game.AppStorePage));
