@@ -219,7 +219,13 @@ public class JobTests : GameTest {
 
 		board.ValidateInput("ace" + suffix);
 		Assert.True(Host.RunUntil(() => Game.playerData.name == "ACE" + suffix));
-		Assert.True(Host.RunUntil(() => board.currentRank.text == string.Format(Localization.RANK, 1) || board.items[0].playerName.text.EndsWith("ACE" + suffix)));
+		// The new name's score post races the board's fetch, so the board is asked again while it has no rank.
+		Assert.True(Host.RunUntil(() => {
+			if (board.currentRank.text == string.Format(Localization.RANK, Localization.ERROR)) {
+				board.SetShip(0);
+			}
+			return board.currentRank.text == string.Format(Localization.RANK, 1) || board.items[0].playerName.text.EndsWith("ACE" + suffix);
+		}));
 
 		// Signing in again from this device.
 		Game.playerData.name = null;
