@@ -136,9 +136,9 @@ namespace DG.Tweening.Plugins {
 	// Unclamped interpolation for each tweened value type (eases such as OutBack overshoot).
 	internal static class Lerp {
 		internal static readonly Func<int, int, float, int> Int = (a, b, e) => (int)Math.Round(a + (b - a) * (double)e, MidpointRounding.AwayFromZero);
-		internal static readonly Func<float, float, float, float> Float = (a, b, e) => a + (b - a) * e;
-		internal static readonly Func<Vector2, Vector2, float, Vector2> Vector2 = (a, b, e) => new UnityEngine.Vector2(a.x + (b.x - a.x) * e, a.y + (b.y - a.y) * e);
-		internal static readonly Func<Vector3, Vector3, float, Vector3> Vector3 = (a, b, e) => new UnityEngine.Vector3(a.x + (b.x - a.x) * e, a.y + (b.y - a.y) * e, a.z + (b.z - a.z) * e);
+		internal static readonly Func<float, float, float, float> Float = Mathf.LerpUnclamped;
+		internal static readonly Func<Vector2, Vector2, float, Vector2> Vector2 = (a, b, e) => UnityEngine.Vector3.LerpUnclamped(a, b, e);
+		internal static readonly Func<Vector3, Vector3, float, Vector3> Vector3 = UnityEngine.Vector3.LerpUnclamped;
 		internal static readonly Func<Color, Color, float, Color> Color = (a, b, e) => new UnityEngine.Color(a.r + (b.r - a.r) * e, a.g + (b.g - a.g) * e, a.b + (b.b - a.b) * e, a.a + (b.a - a.a) * e);
 		// Rotations take the shortest way and stop at the ends.
 		internal static readonly Func<Quaternion, Quaternion, float, Quaternion> Rotation = (a, b, e) => Quaternion.Lerp(a, b, e);

@@ -1,8 +1,6 @@
 // Stand-in for the multiplayer add-on's PhotonNetwork (in-process: one local client, remote players made by the host).
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
 using ExitGames.Client.Photon;
 using UnityEngine;
 
@@ -36,26 +34,16 @@ public static class PhotonNetwork {
 	}
 
 	// A callback goes as a message to every active MonoBehaviour that has a method of that name.
-	static void Send(string method, params object[] args) {
+	static void Send(string method, object arg = null) {
 		foreach (var mb in UnityEngine.Object.FindObjectsOfType<UnityEngine.MonoBehaviour>()) {
-			Call(mb, method, args);
+			Call(mb, method, arg);
 		}
 	}
 
-	internal static void Call(UnityEngine.MonoBehaviour mb, string method, object[] args) {
-		for (var t = mb.GetType(); t != null && t != typeof(UnityEngine.MonoBehaviour); t = t.BaseType) {
-			var m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-				.FirstOrDefault(x => x.Name == method && x.GetParameters().Length <= args.Length);
-			if (m == null) {
-				continue;
-			}
-			try {
-				m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : args, null);
-			} catch (Exception e) {
-				Debug.LogException(e);
-			}
-			return;
-		}
+	// As the engine sends a message: the one-argument form takes the argument, else the one without.
+	static void Call(UnityEngine.MonoBehaviour mb, string method, object arg) {
+		var type = mb.GetType();
+		Engine.Call(mb, (arg != null ? ScriptMethods.Find(type, method, 1) : null) ?? ScriptMethods.Find(type, method, 0), arg);
 	}
 
 	public static PhotonPlayer player { get { return local; } }
@@ -122,7 +110,7 @@ public static class PhotonNetwork {
 		if (!online || current != null) {
 			return false;
 		}
-		Later(() => Send("OnPhotonRandomJoinFailed", new object[] { new object[] { (short)0, "No open room to join" } }));
+		Later(() => Send("OnPhotonRandomJoinFailed", new object[] { (short)0, "No open room to join" }));
 		return true;
 	}
 
@@ -176,7 +164,7 @@ public static class PhotonNetwork {
 		view.Set(0, null, null);
 		view = go.GetComponent<PhotonView>();
 		view.Set(lastViewID, owner, data);
-		var info = new object[] { new PhotonMessageInfo(local, Time.realtimeSinceStartup, view) };
+		var info = new PhotonMessageInfo(local, Time.realtimeSinceStartup, view);
 		foreach (var mb in go.GetComponents<UnityEngine.MonoBehaviour>()) {
 			Call(mb, "OnPhotonInstantiate", info);
 		}
@@ -201,7 +189,7 @@ public static class PhotonNetwork {
 
 	internal static void PropertiesChanged(PhotonPlayer p, Hashtable props) {
 		if (current != null) {
-			Later(() => Send("OnPhotonPlayerPropertiesChanged", new object[] { new object[] { p, props } }));
+			Later(() => Send("OnPhotonPlayerPropertiesChanged", new object[] { p, props }));
 		}
 	}
 

@@ -43,7 +43,7 @@ namespace UnityEngine {
 		public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback callback) {
 			string id = PlayerPrefs.GetString("__advertisingId", "");
 			if (id == "") { id = Guid.NewGuid().ToString(); PlayerPrefs.SetString("__advertisingId", id); }
-			Engine.nextFrame.Add(() => callback(id, true, ""));
+			Host.Later(() => callback(id, true, ""));
 			return true;
 		}
 

@@ -32,7 +32,6 @@ namespace UnityEngine {
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
 		static readonly List<(Object obj, double time)> destroyQueue = new List<(Object, double)>();
-		internal static readonly List<Action> nextFrame = new List<Action>();
 		internal static bool inEndOfFrame;
 
 		sealed class InvokeEntry { public MonoBehaviour mb; public string name; public double time; public float rate; }
@@ -316,29 +315,21 @@ namespace UnityEngine {
 				return true;
 			}
 			if (vt.IsDefined(typeof(SerializableAttribute), false) && vt.Namespace?.StartsWith("System") != true) {
-				object copy = memberwiseClone.Invoke(v, null);
-				for (Type t = vt; t != null && t != typeof(object); t = t.BaseType)
-					foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-						if (CopyValue(f.GetValue(v), map, depth + 1, out object fv)) f.SetValue(copy, fv);
-				result = copy;
+				result = memberwiseClone.Invoke(v, null);
+				CopyFields(v, result, map, depth + 1);
 				return true;
 			}
 			return false;
 		}
 
 		// ---- frame and reset ----
-		internal static void RunNextFrameActions() {
-			var a = nextFrame.ToArray();
-			nextFrame.Clear();
-			foreach (Action x in a) Safe(x);
-		}
 		internal static void DestroyAll() {
 			// Objects made by OnDisable/OnDestroy during the teardown go too.
 			for (int pass = 0; pass < 5 && allObjects.Exists(g => !g.destroyed); pass++) {
 				foreach (GameObject g in allObjects.ToArray()) if (!g.destroyed && g.tr.parentTr == null) DestroyNow(g);
 				foreach (GameObject g in allObjects.ToArray()) if (!g.destroyed) DestroyNow(g);
 			}
-			allObjects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); nextFrame.Clear();
+			allObjects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 		}
 	}
 }

@@ -25,7 +25,6 @@ namespace UnityEngine {
 			Time.unscaledDt = frameTime; Time.unscaled += frameTime; Time.realtime += frameTime;
 			Time.dt = frameTime * Time.timeScale; Time.t += Time.dt;
 			Input.NextFrame();
-			Engine.RunNextFrameActions();
 			Engine.RunStarts();
 			fixedAccum += Time.dt;
 			while (fixedAccum >= Time.fixedDeltaTime * 0.999f) {
@@ -50,16 +49,9 @@ namespace UnityEngine {
 			Engine.RunDestroyQueue();
 		}
 
-		public static void Run(float seconds, bool paced = false) {
+		public static void Run(float seconds) {
 			int n = (int)Math.Round(seconds / frameTime);
-			var sw = Stopwatch.StartNew();
-			for (int i = 0; i < n; i++) {
-				Step();
-				if (paced) {
-					double wait = (i + 1) * frameTime - sw.Elapsed.TotalSeconds;
-					if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
-				}
-			}
+			for (int i = 0; i < n; i++) Step();
 		}
 
 		public static bool RunUntil(Func<bool> condition, float timeoutSeconds = 10f) {

@@ -145,10 +145,7 @@ namespace UnityEngine {
 				else Collide(kv.Key.Item1, kv.Key.Item2, points[kv.Key], was ? "OnCollisionStay2D" : "OnCollisionEnter2D");
 			}
 			foreach (var kv in touching)
-				if (!now.ContainsKey(kv.Key)) {
-					if (kv.Value) Trigger(kv.Key.Item1, kv.Key.Item2, "OnTriggerExit2D");
-					else Collide(kv.Key.Item1, kv.Key.Item2, (kv.Key.Item1.WorldCenter() + kv.Key.Item2.WorldCenter()) * 0.5f, "OnCollisionExit2D");
-				}
+				if (!now.ContainsKey(kv.Key)) Exit(kv.Key, kv.Value);
 			touching = now;
 		}
 
@@ -157,9 +154,13 @@ namespace UnityEngine {
 			foreach (var kv in new List<KeyValuePair<(Collider2D, Collider2D), bool>>(touching)) {
 				if (!kv.Key.Item1.transform.IsChildOf(g.transform) && !kv.Key.Item2.transform.IsChildOf(g.transform)) continue;
 				touching.Remove(kv.Key);
-				if (kv.Value) Trigger(kv.Key.Item1, kv.Key.Item2, "OnTriggerExit2D");
-				else Collide(kv.Key.Item1, kv.Key.Item2, (kv.Key.Item1.WorldCenter() + kv.Key.Item2.WorldCenter()) * 0.5f, "OnCollisionExit2D");
+				Exit(kv.Key, kv.Value);
 			}
+		}
+
+		static void Exit((Collider2D, Collider2D) pair, bool trigger) {
+			if (trigger) Trigger(pair.Item1, pair.Item2, "OnTriggerExit2D");
+			else Collide(pair.Item1, pair.Item2, (pair.Item1.WorldCenter() + pair.Item2.WorldCenter()) * 0.5f, "OnCollisionExit2D");
 		}
 
 		static void Trigger(Collider2D a, Collider2D b, string message) { Send(a, message, b); Send(b, message, a); }

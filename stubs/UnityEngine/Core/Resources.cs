@@ -9,7 +9,6 @@ namespace UnityEngine {
 	public static class PlayerPrefs {
 		sealed class Store {
 			public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-			public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
 			public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
 		}
 		static readonly object gate = new object();
@@ -37,7 +36,7 @@ namespace UnityEngine {
 		public static void SetString(string key, string value) { lock (gate) { Remove(key); Data.strings[key] = value ?? ""; Write(); } }
 		public static void DeleteAll() { lock (gate) { store = new Store(); Write(); } }
 		public static void Save() { lock (gate) { _ = Data; Write(); } }
-		static void Remove(string key) { Data.ints.Remove(key); Data.floats.Remove(key); Data.strings.Remove(key); }
+		static void Remove(string key) { Data.ints.Remove(key); Data.strings.Remove(key); }
 	}
 
 	public class TextAsset : Object {
