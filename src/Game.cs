@@ -268,6 +268,9 @@ public class Game : MonoBehaviour, IStoreListener {
 
 	public static void InitiateSinglePlayer() {
 		PhotonNetwork.offlineMode = true;
+		// The offline room is joined within the call, so the OnJoinedRoom handlers run before the
+		// HUD spawns the ship.
+		PhotonNetwork.CreateRoom(null, null, null);
 		MenuManager.Instance.ShowMenu(MenuManager.Menus.HUD);
 	}
 
@@ -500,11 +503,11 @@ public class Game : MonoBehaviour, IStoreListener {
 	}
 
 	public static void RegisterUser(string name, Action<bool> onResult, Action<string> onError) {
-		Request("users/register", UserForm(name), null, (text) => onResult(true), onError);
+		Request("users/register", UserForm(name), null, (text) => onResult(text.Trim() == "true"), onError);
 	}
 
 	public static void AuthenticateUser(string name, Action<bool> onResult, Action<string> onError) {
-		Request("users/authenticate", UserForm(name), null, (text) => onResult(true), onError);
+		Request("users/authenticate", UserForm(name), null, (text) => onResult(text.Trim() == "true"), onError);
 	}
 
 	public static void PostLeaderboardScore(Action<string> onResult, Action<string> onError) {

@@ -94,6 +94,10 @@ public class Menu_Main : Menu
 
 		audioButton.image.CrossFadeAlpha(audioEnabled ? 1f : 0.5f, 0.25f, true);
 		multiplayerButton.interactable = true;
+		// OnCreditsClick turned these off; the main menu takes presses again.
+		playButtonLayout.GetComponent<CanvasGroup>().interactable = true;
+		shopButtonLayout.GetComponent<CanvasGroup>().interactable = true;
+		multiplayerLayout.GetComponent<CanvasGroup>().interactable = true;
 
 		// The restore button is hidden and disabled once purchases have been restored.
 		restorePurchaseButton.gameObject.SetActive(!Game.HasRestoredPurchases());

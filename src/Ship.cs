@@ -206,6 +206,10 @@ public class Ship : GravityObject {
 				continue;
 			}
 			playerData.inventory[itemId] = count - 1;
+			// A used-up item leaves the inventory, so the HUD no longer lists it.
+			if (count == 1) {
+				playerData.inventory.Remove(itemId);
+			}
 			SetItemActive(item, true);
 			StartCoroutine(EndItem(item));
 		}

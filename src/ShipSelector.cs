@@ -59,7 +59,7 @@ public class ShipSelector : MonoBehaviour, IDragHandler, IBeginDragHandler, IEnd
         List<int> myShips = Game.playerData.unlockedShips;
         for(int i = 0; i < Game.shipData.Length; i++)
         {
-            if(Game.HasPurchasedItem(Game.shipData[i].productId))
+            if(Game.HasPurchasedItem(Game.shipData[i].productId) && !myShips.Contains(Game.shipData[i].id))
             {
                 myShips.Add(Game.shipData[i].id);
             }
@@ -129,7 +129,7 @@ public class ShipSelector : MonoBehaviour, IDragHandler, IBeginDragHandler, IEnd
         List<int> ships = pgd.unlockedShips;
         for(int i = 0; i < Game.shipData.Length; i++)
         {
-            if(Game.HasPurchasedItem(Game.shipData[i].productId))
+            if(Game.HasPurchasedItem(Game.shipData[i].productId) && !ships.Contains(Game.shipData[i].id))
             {
                 ships.Add(Game.shipData[i].id);
             }

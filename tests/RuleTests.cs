@@ -73,15 +73,17 @@ public class RuleTests : GameTest {
 		StartGame();
 		PlayerGameData data = Game.playerData;
 		data.inventory[0] = 1;
+		data.inventory[4] = 1;
 		Game.playerData = data;
 		Press("Menu_Main.OnClickSinglePlayer");
 		Host.Run(1f);
 		Game.Instance.blackHole.pullForce = 0f;
-		((HUDItemInfo)GameScene.ActiveInstances(typeof(HUDItemInfo))[0]).GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+		Func<List<Component>> listed = () => GameScene.ActiveInstances(typeof(HUDItemInfo));
+		((HUDItemInfo)listed().Find(c => ((HUDItemInfo)c).itemInfo.id == 0)).GetComponent<UnityEngine.UI.Toggle>().isOn = true;
 		Press("Menu_HUD.OnScreenTouch");
 		Host.Step();
 		Host.Step();
-		Assert.Equal(0, Game.playerData.inventory[0]);
+		Assert.False(Game.playerData.inventory.ContainsKey(0));
 
 		Game.myShip.photonView.RPC("Explode", PhotonTargets.All, -1);
 		Host.Step();
@@ -93,6 +95,31 @@ public class RuleTests : GameTest {
 		Assert.Equal(Game.GameState.GameOver, Game.State);
 		Assert.Equal(MenuManager.Menus.GameOver, CurrentMenu);
 		Assert.False(Find<ShipBoundary>().GetComponent<Collider2D>().enabled);
+
+		// The used-up shield is no longer offered on the HUD.
+		Press("Menu_GameOver.Retry");
+		Host.Run(1f);
+		Assert.Equal(4, ((HUDItemInfo)Assert.Single(listed())).itemInfo.id);
+	}
+
+	[Fact]
+	public void RoundFliesTheNearestOwnedShipOrTheRevealedOne() {
+		StartGame();
+		GameScene.Drag(-300f, false);
+		Assert.NotEqual(0, ShipSelector.selectedShip);
+		Press("Menu_Main.OnClickSinglePlayer");
+		Host.Step();
+		Assert.Equal(0, Game.myShip.shipId);
+
+		Host.Reset();
+		StartGame();
+		Game.playerData.unlockedShips.Add(1);
+		Menu_NewShipMenu.unlockedShips = new List<int> { 1 };
+		MenuManager.Instance.ShowMenu(MenuManager.Menus.NewShip);
+		Press("Menu_NewShipMenu.ShowNextShip");
+		Press("Menu_Main.OnClickSinglePlayer");
+		Host.Step();
+		Assert.Equal(1, Game.myShip.shipId);
 	}
 
 	[Fact]
@@ -157,6 +184,21 @@ public class RuleTests : GameTest {
 		Assert.True(Host.RunUntil(() => MenuManager.Instance.popupDialog.gameObject.activeSelf));
 		Assert.Equal(Localization.ACCOUNT_CREATE_FAILED.ToUpperInvariant(), MenuManager.Instance.popupDialog.messageText.text);
 		Assert.True(board.nameInput.interactable);
+	}
+
+	[Fact]
+	public void RegistrationAndSignInTakeTheServersAnswer() {
+		StartGame();
+		string name = "NEW" + Guid.NewGuid().ToString("N").Substring(0, 6);
+		List<string> answers = new List<string>();
+		Action<string> failed = error => answers.Add("error " + error);
+		Game.RegisterUser(name, ok => answers.Add("registered " + ok), failed);
+		Assert.True(Host.RunUntil(() => answers.Count == 1));
+		Game.RegisterUser(name, ok => answers.Add("registered " + ok), failed);
+		Assert.True(Host.RunUntil(() => answers.Count == 2));
+		Game.AuthenticateUser("NOBODY" + name, ok => answers.Add("signed in " + ok), failed);
+		Assert.True(Host.RunUntil(() => answers.Count == 3));
+		Assert.Equal(new[] { "registered True", "registered False", "signed in False" }, answers);
 	}
 
 	[Fact]

@@ -57,17 +57,13 @@ public static class PhotonNetwork {
 	public static bool offlineMode {
 		get { return offline; }
 		set {
-			if (value == offline && (!value || current != null)) {
+			if (value == offline) {
 				return;
 			}
 			session++;
 			online = connecting = lobby = false;
 			current = null;
 			offline = value;
-			if (value) {
-				Enter(new Room("offline room", null));
-				Later(() => Send("OnJoinedRoom"));
-			}
 		}
 	}
 
@@ -105,8 +101,19 @@ public static class PhotonNetwork {
 		}
 	}
 
+	// Offline, the room is made and joined within the call.
+	static bool EnterOffline() {
+		Enter(new Room("offline room", null));
+		Send("OnCreatedRoom");
+		Send("OnJoinedRoom");
+		return true;
+	}
+
 	// No other client makes rooms in-process, so there is never an open room to join.
 	public static bool JoinRandomRoom() {
+		if (offline && current == null) {
+			return EnterOffline();
+		}
 		if (!online || current != null) {
 			return false;
 		}
@@ -115,7 +122,10 @@ public static class PhotonNetwork {
 	}
 
 	public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) {
-		if (!(online || offline) || current != null) {
+		if (offline && current == null) {
+			return EnterOffline();
+		}
+		if (!online || current != null) {
 			return false;
 		}
 		var r = new Room(roomName ?? Guid.NewGuid().ToString(), roomOptions);

@@ -151,23 +151,22 @@ namespace GameServer {
 			}
 		}
 
+		// A refused registration or sign-in answers "false", as users/exists does.
 		private (int, string) Register(string name, string deviceId) {
 			if (name == "" || deviceId == "") return (400, "name and deviceId required");
 			lock (gate) {
-				if (Find(name) != null) return (409, "taken");
+				if (Find(name) != null) return (200, "false");
 				state.Users.Add(new User { Name = name, DeviceId = deviceId });
 				Save();
 			}
-			return (200, "OK");
+			return (200, "true");
 		}
 
 		private (int, string) Authenticate(string name, string deviceId) {
 			lock (gate) {
 				var user = Find(name);
-				if (user == null) return (404, "no such user");
-				if (user.DeviceId != deviceId) return (403, "wrong device");
+				return (200, user != null && user.DeviceId == deviceId ? "true" : "false");
 			}
-			return (200, "OK");
 		}
 
 		private (int, string) PostScore(string name, string ship, string score) {

@@ -79,11 +79,12 @@ namespace UnityEngine {
 	}
 
 	public static class SystemInfo {
+		// In its own file under the persistent data folder: the device outlives the game's saved data.
 		public static string deviceUniqueIdentifier {
 			get {
-				string id = PlayerPrefs.GetString("__deviceUniqueIdentifier", "");
-				if (id == "") { id = Guid.NewGuid().ToString("N"); PlayerPrefs.SetString("__deviceUniqueIdentifier", id); }
-				return id;
+				string file = Path.Combine(Application.persistentDataPath, "device-id");
+				if (!File.Exists(file)) File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+				return File.ReadAllText(file);
 			}
 		}
 		public static string deviceModel => "Headless PC";
