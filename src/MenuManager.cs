@@ -292,7 +292,7 @@ public class MenuManager : MonoBehaviour
 	public void ShowScoreBubble(string text)
 	{
 		highScorePopup.gameObject.SetActive(false);
-		highScorePopup.GetComponentInChildren<Text>().text = text;
+		highScorePopup.GetComponentInChildren<Text>(true).text = text;
 		highScorePopup.gameObject.SetActive(true);
 	}
 

@@ -33,6 +33,7 @@ public class Ship : GravityObject {
 	private float points;
 	private float lastAngle;
 	private float turned;
+	private int bestScore;
 
 	public bool isMine {
 		get { return photonView.isMine; }
@@ -54,6 +55,12 @@ public class Ship : GravityObject {
 		}
 		parts = GetComponentsInChildren<ShipPart>(true);
 		lastAngle = mRigidbody.rotation;
+
+		// The local pilot says a line as the ship appears for the round.
+		if (isMine) {
+			bestScore = Game.playerData.GetTopScore(shipId);
+			MenuManager.Instance.ShowSpeechBubble(mTransform, shipId);
+		}
 	}
 
 	void FixedUpdate() {
@@ -123,6 +130,12 @@ public class Ship : GravityObject {
 
 		if (Game.score != scoreBefore) {
 			Game.BroadcastMessage(new Game.GameMessage(Game.MessageType.ScoreUpdate) { message = Game.score });
+		}
+
+		// The first time the score passes the ship's saved best, the game says so.
+		if (bestScore > 0 && Game.score > bestScore) {
+			bestScore = 0;
+			MenuManager.Instance.ShowScoreBubble(Localization.NEW_HIGH_SCORE);
 		}
 	}
 

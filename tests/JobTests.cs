@@ -414,6 +414,16 @@ public class JobTests : GameTest {
 		Assert.Same(music.shipMusic[1].clip, music.musicSource.clip);
 		Assert.True(music.musicSource.isPlaying);
 		Assert.Equal(0.5f, music.musicSource.volume, 2);
+
+		// Audio off keeps the music off, after a restart too, until audio is on again.
+		Find<Menu_Main>().audioButton.isOn = false;
+		Assert.False(music.musicSource.isPlaying);
+		Host.Reset();
+		StartGame();
+		music = Find<MusicManager>();
+		Assert.False(music.musicSource.isPlaying);
+		Find<Menu_Main>().audioButton.isOn = true;
+		Assert.True(music.musicSource.isPlaying);
 	}
 
 	[Fact]
@@ -508,18 +518,19 @@ public class JobTests : GameTest {
 	}
 
 	[Fact]
-	public void SpeechBubbleShowsADialogLineAndFollowsItsShip() {
+	public void SpeechBubbleShowsADialogLineOverTheShipUntilTheFirstTap() {
 		StartGame();
-		GameObject ship = new GameObject("Talker");
-		MenuManager.Instance.ShowSpeechBubble(ship.transform, 0);
-		Host.Step();
+		Press("Menu_Main.OnClickSinglePlayer");
+		Host.Run(1f);
 		GameObject bubble = MenuManager.Instance.speechBubble;
 		Assert.True(bubble.activeSelf);
 		string line = bubble.GetComponentInChildren<UnityEngine.UI.Text>().text;
 		Assert.Contains(line, Resources.Load<TextAsset>("Dialog/English").text.ToUpper());
 		Vector2 before = ((RectTransform)bubble.transform).anchoredPosition;
-		ship.transform.position += new Vector3(2f, 0f, 0f);
+		Game.myShip.mRigidbody.position += new Vector2(2f, 0f);
 		Host.Step();
 		Assert.True(((RectTransform)bubble.transform).anchoredPosition.x > before.x);
+		GameScene.Touch(0.1f, Screen.width * 0.75f, false);
+		Assert.False(bubble.activeSelf);
 	}
 }

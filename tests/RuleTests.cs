@@ -69,6 +69,24 @@ public class RuleTests : GameTest {
 	}
 
 	[Fact]
+	public void PassingTheShipsSavedBestShowsTheNewHighScoreOnce() {
+		StartGame();
+		Game.playerData.AddTopScore(0, 5, 0, 0, 1);
+		Press("Menu_Main.OnClickSinglePlayer");
+		Host.Run(1f);
+		Game.Instance.blackHole.pullForce = 0f;
+		Press("Menu_HUD.OnScreenTouch");
+		GameObject bubble = MenuManager.Instance.highScorePopup;
+		Host.Run(0.3f);
+		Assert.False(bubble.activeSelf);
+		Assert.True(Host.RunUntil(() => bubble.activeSelf, 2f));
+		Assert.Equal(Localization.NEW_HIGH_SCORE, bubble.GetComponentInChildren<UnityEngine.UI.Text>().text);
+		bubble.SetActive(false);
+		Host.Run(0.5f);
+		Assert.False(bubble.activeSelf);
+	}
+
+	[Fact]
 	public void ShieldTakesOneHitThenTheBoundaryEndsTheRound() {
 		StartGame();
 		PlayerGameData data = Game.playerData;

@@ -10,7 +10,7 @@ namespace UnityEngine {
 	internal sealed class ScriptMethods {
 		static readonly ConcurrentDictionary<Type, ScriptMethods> cache = new ConcurrentDictionary<Type, ScriptMethods>();
 		static readonly ConcurrentDictionary<(Type, string, int), MethodInfo> byName = new ConcurrentDictionary<(Type, string, int), MethodInfo>();
-		public MethodInfo Awake, OnEnable, OnDisable, Start, Update, FixedUpdate, LateUpdate, OnDestroy,
+		public MethodInfo Awake, OnEnable, OnDisable, Start, Update, FixedUpdate, LateUpdate, OnGUI, OnDestroy,
 			OnTriggerEnter2D, OnTriggerStay2D, OnTriggerExit2D, OnCollisionEnter2D, OnCollisionStay2D, OnCollisionExit2D;
 
 		public static ScriptMethods For(Type t) => cache.GetOrAdd(t, type => {
@@ -75,6 +75,8 @@ namespace UnityEngine {
 		}
 		internal static void OnEnabledChanged(Behaviour b) {
 			if (b is MonoBehaviour mb) Refresh(mb);
+			// An audio source set to play on awake starts when it is enabled.
+			if (b is AudioSource a && a.isEnabled && a.playOnAwake) a.Play();
 		}
 		internal static void RefreshTree(GameObject g) {
 			foreach (Transform t in Subtree(g.tr))

@@ -45,6 +45,7 @@ namespace UnityEngine {
 			foreach (Action a in due) Engine.Safe(a);
 			Engine.Safe(() => Updating?.Invoke());
 			Engine.RunPhase(m => m.LateUpdate);
+			Engine.RunPhase(m => m.OnGUI);
 			Engine.RunCoroutines(true);
 			Engine.RunDestroyQueue();
 		}

@@ -8,7 +8,7 @@ namespace UnityEngine {
 		bool playing;
 		public AudioClip clip;
 		public float volume = 1f;
-		public bool mute, loop;
+		public bool mute, loop, playOnAwake = true;
 		// Every PlayOneShot call that played, oldest first (for tests).
 		public readonly List<(AudioClip clip, float volume)> oneShots = new List<(AudioClip, float)>();
 
