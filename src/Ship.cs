@@ -56,10 +56,12 @@ public class Ship : GravityObject {
 		parts = GetComponentsInChildren<ShipPart>(true);
 		lastAngle = mRigidbody.rotation;
 
-		// The local pilot says a line as the ship appears for the round.
 		if (isMine) {
 			bestScore = Game.playerData.GetTopScore(shipId);
-			MenuManager.Instance.ShowSpeechBubble(mTransform, shipId);
+			// The pilot says a line over the ship on the HUD's help screen.
+			if (PhotonNetwork.offlineMode) {
+				MenuManager.Instance.ShowSpeechBubble(mTransform, shipId);
+			}
 		}
 	}
 

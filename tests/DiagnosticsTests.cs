@@ -48,7 +48,7 @@ public class DiagnosticsTests : GameTest {
 			Assert.Equal(20, kept.Count);
 			Assert.Equal(new[] { "m17", "m16" }, kept.GetRange(0, 2));
 			Assert.Equal(new[] { "warn", "err" }, kept.GetRange(18, 2));
-			Host.Step();
+			typeof(OnGUIConsole).GetMethod("OnGUI", Private).Invoke(console, null);
 			Assert.Equal(Color.red, GUI.color);
 		} finally {
 			Application.logMessageReceived -= record;

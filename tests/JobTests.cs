@@ -154,6 +154,7 @@ public class JobTests : GameTest {
 		Assert.Equal(Localization.CONNECTING, main.searchingText.text);
 		Host.Run(0.5f);
 		Assert.True(PhotonNetwork.inRoom);
+		Ship cancelled = Game.myShip;
 		Press("Menu_Main.OnCancelMultiplayer");
 		Host.Run(0.5f);
 		Assert.False(PhotonNetwork.inRoom);
@@ -163,6 +164,7 @@ public class JobTests : GameTest {
 		Press("Menu_Main.OnClickMultiplayer");
 		Host.Run(0.5f);
 		Assert.Equal(Localization.FINDING_PILOTS.ToUpper(), main.searchingText.text);
+		Assert.False(cancelled);
 		Assert.True(Game.myShip);
 		Assert.NotNull(PhotonNetwork.HostJoin("BOB"));
 		Assert.True(Host.RunUntil(() => main.searchingText.text == "3", 30f));

@@ -155,6 +155,25 @@ public class RuleTests : GameTest {
 	}
 
 	[Fact]
+	public void RemoteShipsThatCrashAreOutInTurnAndTheLastPilotWins() {
+		StartGame();
+		Game.Instance.maxPlayers = 3;
+		Press("Menu_Main.OnClickMultiplayer");
+		Host.Run(0.5f);
+		GameScene.Execute("join ALICE 3", false);
+		GameScene.Execute("join BOB", false);
+		Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<Ship>().Length);
+		Assert.True(Host.RunUntil(() => Game.State == Game.GameState.Running));
+		Assert.Equal("crashed BOB", GameScene.Execute("crash BOB", false));
+		Assert.Equal("crashed ALICE", GameScene.Execute("crash ALICE", false));
+		Host.Step();
+		Assert.Equal(MenuManager.Menus.MultiplayerResults, CurrentMenu);
+		Menu_MultiplayerResultMenu results = Find<Menu_MultiplayerResultMenu>();
+		Assert.Equal(new[] { PhotonNetwork.player.name, "ALICE", "BOB" }, Array.ConvertAll(results.playerPositions, text => text.text)[..3]);
+		Assert.Equal("+300", results.playerCurrencyBonuses[0].text);
+	}
+
+	[Fact]
 	public void StorePaysOnlyWhenTheTestSaysSoAndPacksGrantTheirShips() {
 		StartGame();
 		List<string> answers = new List<string>();

@@ -93,6 +93,10 @@ public static class PhotonNetwork {
 
 	public static void Disconnect() {
 		bool was = online || offline;
+		// Leaving the room destroys the objects this client instantiated.
+		if (current != null) {
+			DestroyOwned(local);
+		}
 		session++;
 		online = connecting = lobby = offline = false;
 		current = null;
@@ -144,6 +148,7 @@ public static class PhotonNetwork {
 		if (current == null) {
 			return false;
 		}
+		DestroyOwned(local);
 		session++;
 		current = null;
 		Later(() => Send("OnLeftRoom"));
@@ -174,7 +179,7 @@ public static class PhotonNetwork {
 		view.Set(0, null, null);
 		view = go.GetComponent<PhotonView>();
 		view.Set(lastViewID, owner, data);
-		var info = new PhotonMessageInfo(local, Time.realtimeSinceStartup, view);
+		var info = new PhotonMessageInfo(owner ?? local, Time.realtimeSinceStartup, view);
 		foreach (var mb in go.GetComponents<UnityEngine.MonoBehaviour>()) {
 			Call(mb, "OnPhotonInstantiate", info);
 		}
@@ -216,17 +221,41 @@ public static class PhotonNetwork {
 
 	// Host side: a remote player leaves the current room and the objects it owns are destroyed; false if no such player.
 	public static bool HostLeave(string name) {
-		var p = current == null ? null : current.players.Find(x => !x.isLocal && x.name == name);
+		var p = Remote(name);
 		if (p == null) {
 			return false;
 		}
 		current.players.Remove(p);
+		DestroyOwned(p);
+		Later(() => Send("OnPhotonPlayerDisconnected", p));
+		return true;
+	}
+
+	// Host side: a remote player's client instantiates a networked prefab, which appears here owned by that player; null if no such player.
+	public static GameObject HostInstantiate(string name, string prefabName, Vector3 position, Quaternion rotation, object[] data) {
+		var p = Remote(name);
+		return p == null ? null : Spawn(prefabName, position, rotation, data, p);
+	}
+
+	// Host side: a remote player's client sends an RPC on a view it owns, which runs here; false if it does not own the view.
+	public static bool HostRPC(string name, PhotonView view, string methodName, params object[] parameters) {
+		var p = Remote(name);
+		if (p == null || !view || view.owner != p) {
+			return false;
+		}
+		view.Run(methodName, parameters, p);
+		return true;
+	}
+
+	static PhotonPlayer Remote(string name) {
+		return current == null ? null : current.players.Find(x => !x.isLocal && x.name == name);
+	}
+
+	static void DestroyOwned(PhotonPlayer p) {
 		foreach (var v in UnityEngine.Object.FindObjectsOfType<PhotonView>()) {
 			if (v.owner == p) {
 				UnityEngine.Object.Destroy(v.gameObject);
 			}
 		}
-		Later(() => Send("OnPhotonPlayerDisconnected", p));
-		return true;
 	}
 }

@@ -23,8 +23,13 @@ public class PhotonView : Photon.MonoBehaviour {
 		if (!this || target == PhotonTargets.Others || target == PhotonTargets.OthersBuffered || (target == PhotonTargets.MasterClient && !PhotonNetwork.isMasterClient)) {
 			return;
 		}
+		Run(methodName, parameters, PhotonNetwork.player);
+	}
+
+	// Runs the [PhotonRPC] method here, as the sender's call reaches this client.
+	internal void Run(string methodName, object[] parameters, PhotonPlayer sender) {
 		parameters = parameters ?? new object[0];
-		var info = new PhotonMessageInfo(PhotonNetwork.player, Time.realtimeSinceStartup, this);
+		var info = new PhotonMessageInfo(sender, Time.realtimeSinceStartup, this);
 		bool found = false;
 		foreach (var mb in GetComponents<UnityEngine.MonoBehaviour>()) {
 			foreach (var m in mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
