@@ -203,6 +203,8 @@ public class Menu_HUD : Menu
 	public void OnScreenTouch ()
 	{
 		ShowHelp (false);
+		// The pilot's line belongs to the help screen, whatever ends it.
+		MenuManager.Instance.speechBubble.SetActive (false);
 		Game.SwitchState (Game.GameState.Running);
 		countdownText.text = Localization.GO;
 		countdownText.transform.DOKill (false);

@@ -69,10 +69,10 @@ public class Menu_ShipUnlock : Menu
 	protected virtual void GenerateItems()
 	{
 		List<int> unlockedShips = Game.playerData.unlockedShips;
-		// Purchased ships are added to the player's unlocked list in place. This is not saved here
-		// and may add duplicates.
+		// Purchased ships are added to the player's unlocked list in place, once. This is not saved
+		// here.
 		for (int i = 0; i < Game.shipData.Length; i++) {
-			if (Game.HasPurchasedItem(Game.shipData[i].productId))
+			if (Game.HasPurchasedItem(Game.shipData[i].productId) && !unlockedShips.Contains(Game.shipData[i].id))
 			{
 				unlockedShips.Add(Game.shipData[i].id);
 			}

@@ -93,9 +93,8 @@ public static class PhotonNetwork {
 
 	public static void Disconnect() {
 		bool was = online || offline;
-		// Leaving the room destroys the objects this client instantiated.
 		if (current != null) {
-			DestroyOwned(local);
+			DestroyOwned(null);
 		}
 		session++;
 		online = connecting = lobby = offline = false;
@@ -148,7 +147,7 @@ public static class PhotonNetwork {
 		if (current == null) {
 			return false;
 		}
-		DestroyOwned(local);
+		DestroyOwned(null);
 		session++;
 		current = null;
 		Later(() => Send("OnLeftRoom"));
@@ -251,9 +250,10 @@ public static class PhotonNetwork {
 		return current == null ? null : current.players.Find(x => !x.isLocal && x.name == name);
 	}
 
+	// null: leaving the room destroys every object instantiated in it, whoever owns it (a scene object has no owner).
 	static void DestroyOwned(PhotonPlayer p) {
 		foreach (var v in UnityEngine.Object.FindObjectsOfType<PhotonView>()) {
-			if (v.owner == p) {
+			if (p == null ? v.owner != null : v.owner == p) {
 				UnityEngine.Object.Destroy(v.gameObject);
 			}
 		}

@@ -41,8 +41,7 @@ namespace UnityEngine {
 		}
 		public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
 		public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback callback) {
-			string id = PlayerPrefs.GetString("__advertisingId", "");
-			if (id == "") { id = Guid.NewGuid().ToString(); PlayerPrefs.SetString("__advertisingId", id); }
+			string id = SystemInfo.KeptId("advertising-id", "D");
 			Host.Later(() => callback(id, true, ""));
 			return true;
 		}
@@ -79,13 +78,12 @@ namespace UnityEngine {
 	}
 
 	public static class SystemInfo {
+		public static string deviceUniqueIdentifier => KeptId("device-id", "N");
 		// In its own file under the persistent data folder: the device outlives the game's saved data.
-		public static string deviceUniqueIdentifier {
-			get {
-				string file = Path.Combine(Application.persistentDataPath, "device-id");
-				if (!File.Exists(file)) File.WriteAllText(file, Guid.NewGuid().ToString("N"));
-				return File.ReadAllText(file);
-			}
+		internal static string KeptId(string name, string format) {
+			string file = Path.Combine(Application.persistentDataPath, name);
+			if (!File.Exists(file)) File.WriteAllText(file, Guid.NewGuid().ToString(format));
+			return File.ReadAllText(file);
 		}
 		public static string deviceModel => "Headless PC";
 		public static string deviceName => Environment.MachineName;
