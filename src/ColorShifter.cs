@@ -41,6 +41,7 @@ public class ColorShifter : MonoBehaviour
 
     void OnDestroy()
     {
+        DOTween.Kill(this);
         currentColor = colorShifts[0];
         targetMaterial.color = currentColor;
     }
@@ -50,7 +51,7 @@ public class ColorShifter : MonoBehaviour
     /// </summary>
     void Start ()
     {
-        DOTween.To(() => currentColor, x => currentColor = x, colorShifts[currentIndex], shiftSpeed).SetDelay(colorStayDuration).SetEase(Ease.InOutQuad).OnUpdate(() =>
+        DOTween.To(() => currentColor, x => currentColor = x, colorShifts[currentIndex], shiftSpeed).SetTarget(this).SetDelay(colorStayDuration).SetEase(Ease.InOutQuad).OnUpdate(() =>
         {
             targetMaterial.color = currentColor;
         }).OnComplete(() =>

@@ -221,10 +221,9 @@ public static class Localization
                 // key become underscores to match the Keys names.
                 string key = ReformatKey(keyval[0]);
 
-                // The key is trimmed before its length is used, so a key with surrounding spaces
-                // cuts the value at the wrong offset. For "A = x", the key "A" has length 1, so
-                // the value read is " = x".
-                string val = languageDatabase[i].Remove(0, key.Length + 1);
+                // The value starts after the first '=', whatever spaces surround the key. For
+                // "A = x" the value read is " x".
+                string val = languageDatabase[i].Remove(0, keyval[0].Length + 1);
                 // Only line-ending characters are removed; spaces around the value are kept.
                 val = val.Trim(new char[] { '\r', '\n' });
 

@@ -120,9 +120,6 @@ public class Logger : MonoBehaviour
 
 	public static void Log(object log, UnityEngine.Object context = null)
 	{
-		// Set before the Debug call so that LogCallback drops the echo.
-		logToggle = true;
-		
 		if (mInstance == null)
 		{
 			mInstance = new GameObject("Logger").AddComponent<Logger>();
@@ -130,6 +127,8 @@ public class Logger : MonoBehaviour
 		
 		if (mInstance.android)
 		{
+			// Set before the Debug call so that LogCallback drops the echo.
+			logToggle = true;
 			Debug.Log (log, context);
 		}
 		
@@ -138,7 +137,6 @@ public class Logger : MonoBehaviour
 	
 	public static void LogWarning(object log, UnityEngine.Object context = null)
 	{
-		logToggle = true;
 		if (mInstance == null)
 		{
 			mInstance = new GameObject("Logger").AddComponent<Logger>();
@@ -146,6 +144,7 @@ public class Logger : MonoBehaviour
 		
 		if (mInstance.android)
 		{
+			logToggle = true;
 			Debug.LogWarning (log, context);
 		}
 		
@@ -154,8 +153,6 @@ public class Logger : MonoBehaviour
 	
 	public static void LogError(object log, UnityEngine.Object context = null)
 	{
-		logToggle = true;
-		
 		if (mInstance == null)
 		{
 			mInstance = new GameObject("Logger").AddComponent<Logger>();
@@ -163,6 +160,7 @@ public class Logger : MonoBehaviour
 		
 		if (mInstance.android)
 		{
+			logToggle = true;
 			Debug.LogError (log, context);
 		}
 		

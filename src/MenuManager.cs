@@ -188,9 +188,9 @@ public class MenuManager : MonoBehaviour
 		// as the start value.
 		DOTween.Complete(total);
 
-		// Removes the group separators added by {0:n0} before parsing, e.g. "12,345" becomes
-		// 12345.
-		int current = int.Parse(total.text.Replace(",",string.Empty));
+		// Parses with the group separators that {0:n0} adds in the current culture, e.g. "12,345"
+		// or "12.345" becomes 12345.
+		int current = int.Parse(total.text, System.Globalization.NumberStyles.Integer | System.Globalization.NumberStyles.AllowThousands);
 
 		DOTween.To(() => { return current; }, (x) =>
 		{
@@ -205,9 +205,10 @@ public class MenuManager : MonoBehaviour
 		int addedAmount = (Game.playerData.currency - current);
 		if (addedAmount > 0)
 		{
+			// Completing the previous gain first keeps its callback from hiding this one.
+			DOTween.Complete(added);
 			added.gameObject.SetActive(true);
 			added.text = string.Format("{0:n0}", addedAmount);
-			DOTween.Complete(added);
 			DOTween.To(() => 
 			{
 				return addedAmount; 

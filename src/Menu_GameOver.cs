@@ -153,9 +153,8 @@ public class Menu_GameOver : Menu {
 		}
 
 		Game.InitializePurchase(DISABLE_ADS, (completed, error) => {
-			// The rate button appears only when ads are gone and the rewarded ad button is still
-			// visible, so one of the two shows.
-			rateButton.SetActive(completed && watchAdButton.activeSelf);
+			// Once ads are gone the rate button takes the remove-ads button's place.
+			rateButton.SetActive(completed);
 			removeAdsButton.SetActive(!completed);
 		});
 	}

@@ -133,10 +133,10 @@ public class Menu_HUD : Menu
 			totalItemCount++;
 		}
 
-		// Items generated earlier but no longer in the inventory are hidden instead of destroyed,
-		// so they can reappear later.
+		// Items generated earlier but no longer in the inventory, or used up, are hidden instead
+		// of destroyed, so they can reappear later.
 		foreach (KeyValuePair<int,HUDItemInfo> pair in generatedItems) {
-			if (!pData.inventory.ContainsKey (pair.Key)) {
+			if (!pData.inventory.ContainsKey (pair.Key) || pData.inventory [pair.Key] <= 0) {
 				pair.Value.gameObject.SetActive (false);
 			} else {
 				pair.Value.gameObject.SetActive (true);

@@ -33,6 +33,7 @@ public class Menu_Leaderboard : Menu
 	public string regexMatch = string.Empty;
 
 	private Guid currentRequest;
+	private Guid currentRankRequest;
 
 
 	private int currentPage;
@@ -140,7 +141,7 @@ public class Menu_Leaderboard : Menu
 				{
 					// A fresh request id here makes any reply still in flight for the previous
 					// board or page be ignored by the callbacks.
-					currentRequest = Guid.NewGuid();
+					currentRankRequest = currentRequest = Guid.NewGuid();
 
 					nameInput.gameObject.SetActive(true);
 					loadingImage.SetActive(false);
@@ -179,9 +180,13 @@ public class Menu_Leaderboard : Menu
 				}
 
 				// Each fetch captures its own id, and every callback compares it with
-				// currentRequest, so only replies to the latest request update the screen.
+				// currentRequest, or the rank callbacks with currentRankRequest, so only replies to
+				// the latest request update the screen; a page change asks no rank, so a pending
+				// rank reply still lands.
 				Guid requestId = Guid.NewGuid();
 				currentRequest = requestId;
+				if(checkRank)
+					currentRankRequest = requestId;
 
 				if(leaderboard == 0)
 				{
@@ -493,7 +498,7 @@ public class Menu_Leaderboard : Menu
 
 	private void OnGetCurrentRankCallback(int position, Guid requestId)
 	{
-		if(currentRequest != requestId)
+		if(currentRankRequest != requestId)
 			return;
 
 		if(position >= 0)
@@ -506,7 +511,7 @@ public class Menu_Leaderboard : Menu
 
 	private void OnGetCurrentRankError(string error, Guid requestId)
 	{
-		if(currentRequest != requestId)
+		if(currentRankRequest != requestId)
 			return;
 
 		currentRank.text = string.Format(Localization.RANK, Localization.ERROR);

@@ -107,7 +107,7 @@ public class Menu_NewShipMenu : Menu
 			Game.shipDataDict.TryGetValue(shipID, out data);
 			// When any of these ships was shown, the next route out leads to the Boot menu instead
 			// of Main, unless the game is over.
-			showBootScreen = shipID == 14 ||
+			showBootScreen |= shipID == 14 ||
 							 (shipID >= 16 && shipID <= 21);
 			shipNameText.text = Localization.GetStringFormat("SHIP{0}_NAME", shipID.ToString("00"));
 			if (currentShip != null)

@@ -139,8 +139,8 @@ public class Menu_ShipUnlock : Menu
 					priceText.text = Game.GetItemCost("com.torlanex.wonkyship.shippackst");
 				}
 			}
-			// The hidden item template of the category is cloned and the clone is added under this
-			// menu.
+			// The hidden item template of the category is cloned and the clone is added beside it,
+			// in the category's grid.
 			ShipItemInfo template = currentCategory.GetComponentInChildren<ShipItemInfo>(true);
 			GameObject generatedItem = this.AddChild(template.gameObject);
 			ShipItemInfo shipItem = generatedItem.GetComponent<ShipItemInfo>();

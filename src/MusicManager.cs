@@ -41,10 +41,13 @@ public class MusicManager : MonoBehaviour
 
             if (string.IsNullOrEmpty(w.error))
             {
-                // bool.Parse accepts only "true" or "false", ignoring case and surrounding
-                // whitespace. Any other body throws and ends the coroutine. A request error leaves
-                // the flag unchanged.
-                shipMusic[i].isEnabled = bool.Parse(w.text);
+                // Only "true" or "false" counts, ignoring case and surrounding whitespace. Any
+                // other body, like a request error, leaves the flag unchanged.
+                bool isEnabled;
+                if (bool.TryParse(w.text, out isEnabled))
+                {
+                    shipMusic[i].isEnabled = isEnabled;
+                }
             }
         }
 	}

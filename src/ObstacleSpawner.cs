@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 [RequireComponent(typeof(BoxCollider2D))]
 public class ObstacleSpawner : Photon.PunBehaviour {
@@ -13,7 +14,10 @@ public class ObstacleSpawner : Photon.PunBehaviour {
 	/// </summary>
 	float spawnRate = 5.0f;
 
-	Vector3 asteroidSpawnPos;
+	/// <summary>
+	/// Alerted positions in order, each taken by its delayed spawn.
+	/// </summary>
+	Queue<Vector3> asteroidSpawnPos = new Queue<Vector3>();
 
 	void Awake(){
 	}
@@ -29,6 +33,7 @@ public class ObstacleSpawner : Photon.PunBehaviour {
 	void OnDisable(){
 		CancelInvoke("SpawnTick");
 		CancelInvoke("SpawnAsteroidObject");
+		asteroidSpawnPos.Clear();
 
 		Obstacle[] obs = FindObjectsOfType<Obstacle>();
 		for(int i=0;i<obs.Length;++i){
@@ -44,8 +49,9 @@ public class ObstacleSpawner : Photon.PunBehaviour {
 		}
 
 		if (PhotonNetwork.isMasterClient) {
-			asteroidSpawnPos = new Vector3 (Random.Range(-mCollider.bounds.extents.x, mCollider.bounds.extents.x), 0.0f, 0.0f) + transform.position;
-			photonView.RPC("SpawnAsteroid", PhotonTargets.All, asteroidSpawnPos);
+			Vector3 spawnPos = new Vector3 (Random.Range(-mCollider.bounds.extents.x, mCollider.bounds.extents.x), 0.0f, 0.0f) + transform.position;
+			asteroidSpawnPos.Enqueue(spawnPos);
+			photonView.RPC("SpawnAsteroid", PhotonTargets.All, spawnPos);
 			// The alert goes out first; the asteroid itself appears 1.5 seconds later at the same
 			// position.
 			Invoke("SpawnAsteroidObject", 1.5f);
@@ -62,7 +68,7 @@ public class ObstacleSpawner : Photon.PunBehaviour {
 		// Picks asteroid_0, asteroid_1 or asteroid_2, since the int overload excludes the upper
 		// bound.
 		int spawnNum = Random.Range(0, 3);
-		GameObject spawn = PhotonNetwork.InstantiateSceneObject(string.Format("Obstacles/asteroid_{0}", spawnNum), asteroidSpawnPos, Quaternion.identity, 0, null);
+		GameObject spawn = PhotonNetwork.InstantiateSceneObject(string.Format("Obstacles/asteroid_{0}", spawnNum), asteroidSpawnPos.Dequeue(), Quaternion.identity, 0, null);
 
 		// Start velocity is set on the spawned scene object so it is synced with the asteroid.
 		Rigidbody2D rigid = spawn.GetComponent<Rigidbody2D>();

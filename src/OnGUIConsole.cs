@@ -13,6 +13,10 @@ public class OnGUIConsole : MonoBehaviour {
         Application.logMessageReceived += Application_logMessageReceived;
     }
 
+    private void OnDestroy() {
+        Application.logMessageReceived -= Application_logMessageReceived;
+    }
+
     private void Application_logMessageReceived(string condition, string stackTrace, LogType type) {
         // The newest message goes first.
         logs.Insert(0, new log { condition = condition, type = type });

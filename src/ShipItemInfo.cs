@@ -176,10 +176,9 @@ public class ShipItemInfo : MonoBehaviour
 
 	void OnGotShipTopScore(string[] results, System.Guid requestId)
 	{
-		// An empty result hides the score text even when the reply is stale, because this check
-		// runs before the request id check.
-		if (results.Length == 0) { highScoreText.enabled = false; return; }
+		// A stale reply is dropped before an empty result can hide the score text.
 		if (currentRequest != requestId) { return; }
+		if (results.Length == 0) { highScoreText.enabled = false; return; }
 
 		// Each result row is expected as comma-separated fields, with the name first and the score
 		// second.

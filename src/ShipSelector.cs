@@ -219,7 +219,7 @@ public class ShipSelector : MonoBehaviour, IDragHandler, IBeginDragHandler, IEnd
             var ship = spawnedShips[selectedShip].transform;
             Vector3 pos = -ship.localPosition;
             pos.y = 0f;
-            mTransform.localPosition = Vector3.Lerp(mTransform.position, pos, Time.deltaTime * smoothSpeed);
+            mTransform.localPosition = Vector3.Lerp(mTransform.localPosition, pos, Time.deltaTime * smoothSpeed);
         }
     }
 

@@ -57,8 +57,10 @@ public class ComponentTests : GameTest {
 
 		Assert.True(Host.RunUntil(() => mat.color == Color.blue, 5f));
 		UnityEngine.Object.Destroy(shifter.gameObject);
-		Host.Step();
-		Assert.Equal(Color.red, mat.color);
+		for (int i = 0; i < 60; i++) {
+			Host.Step();
+			Assert.Equal(Color.red, mat.color);
+		}
 	}
 
 	[Fact]

@@ -473,16 +473,28 @@ public class JobTests : GameTest {
 	[Fact]
 	public void DebugMenuAddsCoinsShipsAdCountAndDeletesData() {
 		StartGame();
-		Press("Menu_Debug.AddCurrency", "250");
-		Host.Run(1.2f);
-		Assert.Equal("250", MenuManager.Instance.gameLogo.GetComponentsInChildren<UnityEngine.UI.Text>(true)[0].text);
-		Press("Menu_Debug.GetAllShips");
-		Assert.Equal(Game.shipData.Length, Game.playerData.unlockedShips.Count);
-		Press("Menu_Debug.SetGameAdCount", "1");
-		Assert.Equal(1, Game.Instance.gamesBetweenAds);
-		Press("Menu_Debug.DeleteData");
-		Assert.Equal(0, Game.playerData.currency);
-		Assert.Equal(new List<int> { 0 }, Game.playerData.unlockedShips);
+		// Coins count in a culture that groups thousands with dots.
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try {
+			Press("Menu_Debug.AddCurrency", "250");
+			Host.Run(1.2f);
+			Assert.Equal("250", MenuManager.Instance.gameLogo.GetComponentsInChildren<UnityEngine.UI.Text>(true)[0].text);
+			Press("Menu_Debug.AddCurrency", "1000");
+			Host.Run(1.2f);
+			Press("Menu_Debug.AddCurrency", "1");
+			Host.Run(1.2f);
+			Assert.Equal("1.251", MenuManager.Instance.gameLogo.GetComponentsInChildren<UnityEngine.UI.Text>(true)[0].text);
+			Press("Menu_Debug.GetAllShips");
+			Assert.Equal(Game.shipData.Length, Game.playerData.unlockedShips.Count);
+			Press("Menu_Debug.SetGameAdCount", "1");
+			Assert.Equal(1, Game.Instance.gamesBetweenAds);
+			Press("Menu_Debug.DeleteData");
+			Assert.Equal(0, Game.playerData.currency);
+			Assert.Equal(new List<int> { 0 }, Game.playerData.unlockedShips);
+		} finally {
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]

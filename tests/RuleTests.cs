@@ -210,6 +210,11 @@ public class RuleTests : GameTest {
 		reply.Invoke(board, new object[] { new[] { "STALE,1" }, Guid.NewGuid() });
 		Assert.DoesNotContain("STALE", board.items[0].playerName.text);
 
+		// A page turned before the rank arrives keeps the rank pending, not loading for good.
+		board.SetPage(1);
+		Assert.True(Host.RunUntil(() => board.currentRank.text != string.Format(Localization.RANK, Localization.LOADING)));
+		board.SetPage(-1);
+
 		// Paging back from the first page sends nothing.
 		board.SetPage(-1);
 		Host.Run(0.2f);
@@ -322,5 +327,36 @@ public class RuleTests : GameTest {
 		Find<Obstacle>().transform.position = Game.myShip.transform.position;
 		Host.Run(0.2f);
 		Assert.Equal(MenuManager.Menus.GameOver, CurrentMenu);
+	}
+
+	public class AlertRecorder : MonoBehaviour {
+		public List<float> alerts = new List<float>();
+		[PhotonRPC] public void SpawnAsteroid(Vector3 position) { alerts.Add(position.x); }
+	}
+
+	[Fact]
+	public void AsteroidsComingFasterThanTheirAlertsLandWhereEachWasAlerted() {
+		StartRound();
+		Game.Instance.blackHole.pullForce = 0f;
+		Press("Menu_HUD.OnScreenTouch");
+		Host.Step();
+		Game.myShip.mRigidbody.position = new Vector2(0f, 2f);
+		ObstacleSpawner spawner = Find<ObstacleSpawner>();
+		typeof(ObstacleSpawner).GetField("spawnRate", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(spawner, 0.5f);
+		AlertRecorder recorder = spawner.gameObject.AddComponent<AlertRecorder>();
+		HashSet<Obstacle> seen = new HashSet<Obstacle>();
+		List<float> landed = new List<float>();
+		Assert.True(Host.RunUntil(() => {
+			foreach (Obstacle obstacle in UnityEngine.Object.FindObjectsOfType<Obstacle>()) {
+				if (seen.Add(obstacle)) {
+					landed.Add(obstacle.transform.position.x);
+					UnityEngine.Object.Destroy(obstacle.gameObject);
+				}
+			}
+			return landed.Count >= 4;
+		}));
+		for (int i = 0; i < landed.Count; i++) {
+			Assert.Equal(recorder.alerts[i], landed[i], 2);
+		}
 	}
 }

@@ -102,6 +102,7 @@ public class UtilityTests : GameTest {
 		foreach (var (unit, distance) in new[] { ('M', 6218.1), ('K', 10007.1), ('N', 5399.8) }) {
 			Assert.Equal(distance, GeoLocation.CalculateDistance(0, 0, 90, 0, unit), 1);
 		}
+		Assert.Equal(0, GeoLocation.CalculateDistance(51.3, 0.1, 51.3, 0.1, 'K'));
 	}
 
 	[Fact]
