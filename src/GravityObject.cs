@@ -33,7 +33,7 @@ public class GravityObject : Photon.PunBehaviour{
 	/// Called on every client via RPC; each destroys its own copy and spawns the local explosion
 	/// effect.
 	/// </summary>
-	[PhotonRPC]
+	[PunRPC]
 	public virtual void Explode(int id){
 		if(explosionPrefab){
 			Recycler.Instantiate(explosionPrefab, mRigidbody.position, Quaternion.identity);

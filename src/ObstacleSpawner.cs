@@ -76,7 +76,7 @@ public class ObstacleSpawner : Photon.PunBehaviour {
 		rigid.rotation = Random.value * 360.0f;
 	}
 
-	[PhotonRPC]
+	[PunRPC]
 	public void SpawnAsteroid(Vector3 position) {
 		Menu_HUD.ShowAlert(position);
 

@@ -182,7 +182,7 @@ public class Ship : GravityObject {
 	/// <summary>
 	/// An active shield takes the hit instead of the ship.
 	/// </summary>
-	[PhotonRPC]
+	[PunRPC]
 	public override void Explode(int id) {
 		if (exploded) {
 			return;
@@ -196,14 +196,14 @@ public class Ship : GravityObject {
 		Game.ShipExploded(this);
 	}
 
-	[PhotonRPC]
+	[PunRPC]
 	public void AddItem(int itemId) {
 		if (!chosenItems.Contains(itemId)) {
 			chosenItems.Add(itemId);
 		}
 	}
 
-	[PhotonRPC]
+	[PunRPC]
 	public void RemoveItem(int itemId) {
 		chosenItems.Remove(itemId);
 	}

@@ -331,7 +331,7 @@ public class RuleTests : GameTest {
 
 	public class AlertRecorder : MonoBehaviour {
 		public List<float> alerts = new List<float>();
-		[PhotonRPC] public void SpawnAsteroid(Vector3 position) { alerts.Add(position.x); }
+		[PunRPC] public void SpawnAsteroid(Vector3 position) { alerts.Add(position.x); }
 	}
 
 	[Fact]

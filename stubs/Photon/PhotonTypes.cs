@@ -69,7 +69,7 @@ public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffer
 public enum DisconnectCause { ExceptionOnConnect, Exception, DisconnectByServer, DisconnectByServerTimeout, DisconnectByClientTimeout, MaxCcuReached, InvalidAuthentication }
 
 [AttributeUsage(AttributeTargets.Method)]
-public class PhotonRPCAttribute : Attribute { }
+public class PunRPC : Attribute { }
 
 public struct PhotonMessageInfo {
 	public readonly PhotonPlayer sender;

@@ -26,14 +26,14 @@ public class PhotonView : Photon.MonoBehaviour {
 		Run(methodName, parameters, PhotonNetwork.player);
 	}
 
-	// Runs the [PhotonRPC] method here, as the sender's call reaches this client.
+	// Runs the [PunRPC] method here, as the sender's call reaches this client.
 	internal void Run(string methodName, object[] parameters, PhotonPlayer sender) {
 		parameters = parameters ?? new object[0];
 		var info = new PhotonMessageInfo(sender, Time.realtimeSinceStartup, this);
 		bool found = false;
 		foreach (var mb in GetComponents<UnityEngine.MonoBehaviour>()) {
 			foreach (var m in mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
-				if (m.Name != methodName || !Attribute.IsDefined(m, typeof(PhotonRPCAttribute))) {
+				if (m.Name != methodName || !Attribute.IsDefined(m, typeof(PunRPC))) {
 					continue;
 				}
 				var ps = m.GetParameters();
@@ -51,7 +51,7 @@ public class PhotonView : Photon.MonoBehaviour {
 			}
 		}
 		if (!found) {
-			Debug.LogError("PhotonView.RPC: no [PhotonRPC] method " + methodName + " for these arguments on " + name);
+			Debug.LogError("PhotonView.RPC: no [PunRPC] method " + methodName + " for these arguments on " + name);
 		}
 	}
 }
