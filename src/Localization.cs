@@ -321,917 +321,917 @@ public static class Localization
     }
 
     /// <summary>
-    /// Each property passes its Keys value as a plain int; when a Keys value changes, the matching
-    /// number here must change too.
+    /// Each property passes its Keys value as an int, so a missing entry shows the number rather
+    /// than the name.
     /// </summary>
     public static string ACCOUNT_CREATE_FAILED
     {
         get
         {
-            return GetString(-315790802);
+            return GetString((int)Keys.ACCOUNT_CREATE_FAILED);
         }
     }
     public static string ASTEROID_ALERT
     {
         get
         {
-            return GetString(-1466976072);
+            return GetString((int)Keys.ASTEROID_ALERT);
         }
     }
     public static string CANCEL
     {
         get
         {
-            return GetString(1980572282);
+            return GetString((int)Keys.CANCEL);
         }
     }
     public static string CANNOT_USE_NAME
     {
         get
         {
-            return GetString(560038431);
+            return GetString((int)Keys.CANNOT_USE_NAME);
         }
     }
     public static string CLOSE
     {
         get
         {
-            return GetString(64218584);
+            return GetString((int)Keys.CLOSE);
         }
     }
     public static string COMPLETE
     {
         get
         {
-            return GetString(183181625);
+            return GetString((int)Keys.COMPLETE);
         }
     }
     public static string CONNECTING
     {
         get
         {
-            return GetString(-290559304);
+            return GetString((int)Keys.CONNECTING);
         }
     }
     public static string CONNECTION_FAILED
     {
         get
         {
-            return GetString(1074054334);
+            return GetString((int)Keys.CONNECTION_FAILED);
         }
     }
     public static string CREATE_ROOM_FAILED
     {
         get
         {
-            return GetString(1459538270);
+            return GetString((int)Keys.CREATE_ROOM_FAILED);
         }
     }
     public static string CREDITS
     {
         get
         {
-            return GetString(1746616442);
+            return GetString((int)Keys.CREDITS);
         }
     }
     public static string DANGER
     {
         get
         {
-            return GetString(2009205283);
+            return GetString((int)Keys.DANGER);
         }
     }
     public static string DEVELOPER
     {
         get
         {
-            return GetString(-1589053526);
+            return GetString((int)Keys.DEVELOPER);
         }
     }
     public static string DISCONNECTED
     {
         get
         {
-            return GetString(935892539);
+            return GetString((int)Keys.DISCONNECTED);
         }
     }
     public static string ENTER_NAME
     {
         get
         {
-            return GetString(-303919182);
+            return GetString((int)Keys.ENTER_NAME);
         }
     }
     public static string ENTER_NAME_TEXT
     {
         get
         {
-            return GetString(-1451268710);
+            return GetString((int)Keys.ENTER_NAME_TEXT);
         }
     }
     public static string ERROR
     {
         get
         {
-            return GetString(66247144);
+            return GetString((int)Keys.ERROR);
         }
     }
     public static string FAILED_TO_CONNECT
     {
         get
         {
-            return GetString(1888174152);
+            return GetString((int)Keys.FAILED_TO_CONNECT);
         }
     }
     public static string FB_SHARE_FAIL
     {
         get
         {
-            return GetString(680718081);
+            return GetString((int)Keys.FB_SHARE_FAIL);
         }
     }
     public static string FB_SHARE_GAME
     {
         get
         {
-            return GetString(680747989);
+            return GetString((int)Keys.FB_SHARE_GAME);
         }
     }
     public static string FB_SHARE_SCORE
     {
         get
         {
-            return GetString(-360504593);
+            return GetString((int)Keys.FB_SHARE_SCORE);
         }
     }
     public static string FINDING_PILOTS
     {
         get
         {
-            return GetString(2117894737);
+            return GetString((int)Keys.FINDING_PILOTS);
         }
     }
     public static string FLIP_BONUS
     {
         get
         {
-            return GetString(-1653490259);
+            return GetString((int)Keys.FLIP_BONUS);
         }
     }
     public static string FRIENDS
     {
         get
         {
-            return GetString(117888373);
+            return GetString((int)Keys.FRIENDS);
         }
     }
     public static string GAME_OVER
     {
         get
         {
-            return GetString(-477802239);
+            return GetString((int)Keys.GAME_OVER);
         }
     }
     public static string GLOBAL
     {
         get
         {
-            return GetString(2105276323);
+            return GetString((int)Keys.GLOBAL);
         }
     }
     public static string GO
     {
         get
         {
-            return GetString(2280);
+            return GetString((int)Keys.GO);
         }
     }
     public static string HIGH_SCORE
     {
         get
         {
-            return GetString(1395473813);
+            return GetString((int)Keys.HIGH_SCORE);
         }
     }
     public static string IAP_RESTORED
     {
         get
         {
-            return GetString(1990690237);
+            return GetString((int)Keys.IAP_RESTORED);
         }
     }
     public static string ITEM_DESC_0
     {
         get
         {
-            return GetString(-337043282);
+            return GetString((int)Keys.ITEM_DESC_0);
         }
     }
     public static string ITEM_DESC_1
     {
         get
         {
-            return GetString(-337043281);
+            return GetString((int)Keys.ITEM_DESC_1);
         }
     }
     public static string ITEM_DESC_10
     {
         get
         {
-            return GetString(-1858407071);
+            return GetString((int)Keys.ITEM_DESC_10);
         }
     }
     public static string ITEM_DESC_11
     {
         get
         {
-            return GetString(-1858407070);
+            return GetString((int)Keys.ITEM_DESC_11);
         }
     }
     public static string ITEM_DESC_12
     {
         get
         {
-            return GetString(-1858407069);
+            return GetString((int)Keys.ITEM_DESC_12);
         }
     }
     public static string ITEM_DESC_2
     {
         get
         {
-            return GetString(-337043280);
+            return GetString((int)Keys.ITEM_DESC_2);
         }
     }
     public static string ITEM_DESC_3
     {
         get
         {
-            return GetString(-337043279);
+            return GetString((int)Keys.ITEM_DESC_3);
         }
     }
     public static string ITEM_DESC_4
     {
         get
         {
-            return GetString(-337043278);
+            return GetString((int)Keys.ITEM_DESC_4);
         }
     }
     public static string ITEM_DESC_5
     {
         get
         {
-            return GetString(-337043277);
+            return GetString((int)Keys.ITEM_DESC_5);
         }
     }
     public static string ITEM_DESC_6
     {
         get
         {
-            return GetString(-337043276);
+            return GetString((int)Keys.ITEM_DESC_6);
         }
     }
     public static string ITEM_DESC_7
     {
         get
         {
-            return GetString(-337043275);
+            return GetString((int)Keys.ITEM_DESC_7);
         }
     }
     public static string ITEM_DESC_8
     {
         get
         {
-            return GetString(-337043274);
+            return GetString((int)Keys.ITEM_DESC_8);
         }
     }
     public static string ITEM_DESC_9
     {
         get
         {
-            return GetString(-337043273);
+            return GetString((int)Keys.ITEM_DESC_9);
         }
     }
     public static string ITEM_NAME_0
     {
         get
         {
-            return GetString(-54622680);
+            return GetString((int)Keys.ITEM_NAME_0);
         }
     }
     public static string ITEM_NAME_1
     {
         get
         {
-            return GetString(-54622679);
+            return GetString((int)Keys.ITEM_NAME_1);
         }
     }
     public static string ITEM_NAME_10
     {
         get
         {
-            return GetString(-1693303001);
+            return GetString((int)Keys.ITEM_NAME_10);
         }
     }
     public static string ITEM_NAME_11
     {
         get
         {
-            return GetString(-1693303000);
+            return GetString((int)Keys.ITEM_NAME_11);
         }
     }
     public static string ITEM_NAME_12
     {
         get
         {
-            return GetString(-1693302999);
+            return GetString((int)Keys.ITEM_NAME_12);
         }
     }
     public static string ITEM_NAME_2
     {
         get
         {
-            return GetString(-54622678);
+            return GetString((int)Keys.ITEM_NAME_2);
         }
     }
     public static string ITEM_NAME_3
     {
         get
         {
-            return GetString(-54622677);
+            return GetString((int)Keys.ITEM_NAME_3);
         }
     }
     public static string ITEM_NAME_4
     {
         get
         {
-            return GetString(-54622676);
+            return GetString((int)Keys.ITEM_NAME_4);
         }
     }
     public static string ITEM_NAME_5
     {
         get
         {
-            return GetString(-54622675);
+            return GetString((int)Keys.ITEM_NAME_5);
         }
     }
     public static string ITEM_NAME_6
     {
         get
         {
-            return GetString(-54622674);
+            return GetString((int)Keys.ITEM_NAME_6);
         }
     }
     public static string ITEM_NAME_7
     {
         get
         {
-            return GetString(-54622673);
+            return GetString((int)Keys.ITEM_NAME_7);
         }
     }
     public static string ITEM_NAME_8
     {
         get
         {
-            return GetString(-54622672);
+            return GetString((int)Keys.ITEM_NAME_8);
         }
     }
     public static string ITEM_NAME_9
     {
         get
         {
-            return GetString(-54622671);
+            return GetString((int)Keys.ITEM_NAME_9);
         }
     }
     public static string ITEMCHOOSER_HEADER
     {
         get
         {
-            return GetString(1837804548);
+            return GetString((int)Keys.ITEMCHOOSER_HEADER);
         }
     }
     public static string ITEMCOUNT_LEFT
     {
         get
         {
-            return GetString(1742613674);
+            return GetString((int)Keys.ITEMCOUNT_LEFT);
         }
     }
     public static string ITEMPACK_NAME_0
     {
         get
         {
-            return GetString(1264041839);
+            return GetString((int)Keys.ITEMPACK_NAME_0);
         }
     }
     public static string ITEMPACK_NAME_1
     {
         get
         {
-            return GetString(1264041840);
+            return GetString((int)Keys.ITEMPACK_NAME_1);
         }
     }
     public static string ITEMPACK_NAME_2
     {
         get
         {
-            return GetString(1264041841);
+            return GetString((int)Keys.ITEMPACK_NAME_2);
         }
     }
     public static string ITEMPACK_NAME_3
     {
         get
         {
-            return GetString(1264041842);
+            return GetString((int)Keys.ITEMPACK_NAME_3);
         }
     }
     public static string ITEMPACK_NAME_4
     {
         get
         {
-            return GetString(1264041843);
+            return GetString((int)Keys.ITEMPACK_NAME_4);
         }
     }
     public static string ITEMPACK_NAME_5
     {
         get
         {
-            return GetString(1264041844);
+            return GetString((int)Keys.ITEMPACK_NAME_5);
         }
     }
     public static string LEADERBOARD_FAILED
     {
         get
         {
-            return GetString(-1417447585);
+            return GetString((int)Keys.LEADERBOARD_FAILED);
         }
     }
     public static string LEADERBOARDS
     {
         get
         {
-            return GetString(968650902);
+            return GetString((int)Keys.LEADERBOARDS);
         }
     }
     public static string LEFT_THRUSTER
     {
         get
         {
-            return GetString(1295270973);
+            return GetString((int)Keys.LEFT_THRUSTER);
         }
     }
     public static string LOADING
     {
         get
         {
-            return GetString(1054633244);
+            return GetString((int)Keys.LOADING);
         }
     }
     public static string LOGIN_TO_PLAY
     {
         get
         {
-            return GetString(-1002779774);
+            return GetString((int)Keys.LOGIN_TO_PLAY);
         }
     }
     public static string MENU
     {
         get
         {
-            return GetString(2362719);
+            return GetString((int)Keys.MENU);
         }
     }
     public static string MULTIPLAYER
     {
         get
         {
-            return GetString(-1579649734);
+            return GetString((int)Keys.MULTIPLAYER);
         }
     }
     public static string NAME_ALREADY_TAKEN
     {
         get
         {
-            return GetString(-351703252);
+            return GetString((int)Keys.NAME_ALREADY_TAKEN);
         }
     }
     public static string NAME_YOUR_SHIP
     {
         get
         {
-            return GetString(909379092);
+            return GetString((int)Keys.NAME_YOUR_SHIP);
         }
     }
     public static string NEAR_MISS
     {
         get
         {
-            return GetString(743190195);
+            return GetString((int)Keys.NEAR_MISS);
         }
     }
     public static string NEW_HIGH_SCORE
     {
         get
         {
-            return GetString(1280243124);
+            return GetString((int)Keys.NEW_HIGH_SCORE);
         }
     }
     public static string NEW_SHIP_SUBTEXT
     {
         get
         {
-            return GetString(-589490007);
+            return GetString((int)Keys.NEW_SHIP_SUBTEXT);
         }
     }
     public static string NEW_SHIP_UNLOCKED
     {
         get
         {
-            return GetString(755342599);
+            return GetString((int)Keys.NEW_SHIP_UNLOCKED);
         }
     }
     public static string PLAY
     {
         get
         {
-            return GetString(2458420);
+            return GetString((int)Keys.PLAY);
         }
     }
     public static string PLAYERS_READY
     {
         get
         {
-            return GetString(-1757373290);
+            return GetString((int)Keys.PLAYERS_READY);
         }
     }
     public static string POINTS
     {
         get
         {
-            return GetString(-1929424669);
+            return GetString((int)Keys.POINTS);
         }
     }
     public static string PUBLISHED_BY
     {
         get
         {
-            return GetString(458735720);
+            return GetString((int)Keys.PUBLISHED_BY);
         }
     }
     public static string PURCHASE_COMPLETE
     {
         get
         {
-            return GetString(923692727);
+            return GetString((int)Keys.PURCHASE_COMPLETE);
         }
     }
     public static string PURCHASE_CONFIRM_HEADER
     {
         get
         {
-            return GetString(-621157366);
+            return GetString((int)Keys.PURCHASE_CONFIRM_HEADER);
         }
     }
     public static string PURCHASE_CONFIRM_SHIP
     {
         get
         {
-            return GetString(-1350034695);
+            return GetString((int)Keys.PURCHASE_CONFIRM_SHIP);
         }
     }
     public static string RANK
     {
         get
         {
-            return GetString(2507820);
+            return GetString((int)Keys.RANK);
         }
     }
     public static string RATE_GAME
     {
         get
         {
-            return GetString(-1262631951);
+            return GetString((int)Keys.RATE_GAME);
         }
     }
     public static string REMOVE_ADS
     {
         get
         {
-            return GetString(1584936533);
+            return GetString((int)Keys.REMOVE_ADS);
         }
     }
     public static string RETRY
     {
         get
         {
-            return GetString(77867656);
+            return GetString((int)Keys.RETRY);
         }
     }
     public static string RIGHT_THRUSTER
     {
         get
         {
-            return GetString(333608424);
+            return GetString((int)Keys.RIGHT_THRUSTER);
         }
     }
     public static string SCORE
     {
         get
         {
-            return GetString(78726770);
+            return GetString((int)Keys.SCORE);
         }
     }
     public static string SEARCHING_GALAXY
     {
         get
         {
-            return GetString(-1055555115);
+            return GetString((int)Keys.SEARCHING_GALAXY);
         }
     }
     public static string SHIP_CATEGORY_0
     {
         get
         {
-            return GetString(-1099663598);
+            return GetString((int)Keys.SHIP_CATEGORY_0);
         }
     }
     public static string SHIP_CATEGORY_1
     {
         get
         {
-            return GetString(-1099663597);
+            return GetString((int)Keys.SHIP_CATEGORY_1);
         }
     }
     public static string SHIP_CATEGORY_2
     {
         get
         {
-            return GetString(-1099663596);
+            return GetString((int)Keys.SHIP_CATEGORY_2);
         }
     }
     public static string SHIP_CATEGORY_3
     {
         get
         {
-            return GetString(-1099663595);
+            return GetString((int)Keys.SHIP_CATEGORY_3);
         }
     }
     public static string SHIP_PACK_ST_DESC
     {
         get
         {
-            return GetString(744090284);
+            return GetString((int)Keys.SHIP_PACK_ST_DESC);
         }
     }
     public static string SHIP_STAT_SPEED
     {
         get
         {
-            return GetString(-1861066657);
+            return GetString((int)Keys.SHIP_STAT_SPEED);
         }
     }
     public static string SHIP_STAT_SPIN
     {
         get
         {
-            return GetString(-614223606);
+            return GetString((int)Keys.SHIP_STAT_SPIN);
         }
     }
     public static string SHIP_STAT_STABILITY
     {
         get
         {
-            return GetString(-850103359);
+            return GetString((int)Keys.SHIP_STAT_STABILITY);
         }
     }
     public static string SHIP00_NAME
     {
         get
         {
-            return GetString(-81635410);
+            return GetString((int)Keys.SHIP00_NAME);
         }
     }
     public static string SHIP01_NAME
     {
         get
         {
-            return GetString(-53006259);
+            return GetString((int)Keys.SHIP01_NAME);
         }
     }
     public static string SHIP02_NAME
     {
         get
         {
-            return GetString(-24377108);
+            return GetString((int)Keys.SHIP02_NAME);
         }
     }
     public static string SHIP03_NAME
     {
         get
         {
-            return GetString(4252043);
+            return GetString((int)Keys.SHIP03_NAME);
         }
     }
     public static string SHIP04_NAME
     {
         get
         {
-            return GetString(32881194);
+            return GetString((int)Keys.SHIP04_NAME);
         }
     }
     public static string SHIP05_NAME
     {
         get
         {
-            return GetString(61510345);
+            return GetString((int)Keys.SHIP05_NAME);
         }
     }
     public static string SHIP06_NAME
     {
         get
         {
-            return GetString(90139496);
+            return GetString((int)Keys.SHIP06_NAME);
         }
     }
     public static string SHIP07_NAME
     {
         get
         {
-            return GetString(118768647);
+            return GetString((int)Keys.SHIP07_NAME);
         }
     }
     public static string SHIP08_NAME
     {
         get
         {
-            return GetString(147397798);
+            return GetString((int)Keys.SHIP08_NAME);
         }
     }
     public static string SHIP09_NAME
     {
         get
         {
-            return GetString(176026949);
+            return GetString((int)Keys.SHIP09_NAME);
         }
     }
     public static string SHIP10_NAME
     {
         get
         {
-            return GetString(805868271);
+            return GetString((int)Keys.SHIP10_NAME);
         }
     }
     public static string SHIP11_NAME
     {
         get
         {
-            return GetString(834497422);
+            return GetString((int)Keys.SHIP11_NAME);
         }
     }
     public static string SHIP12_NAME
     {
         get
         {
-            return GetString(863126573);
+            return GetString((int)Keys.SHIP12_NAME);
         }
     }
     public static string SHIP13_NAME
     {
         get
         {
-            return GetString(891755724);
+            return GetString((int)Keys.SHIP13_NAME);
         }
     }
     public static string SHIP14_NAME
     {
         get
         {
-            return GetString(920384875);
+            return GetString((int)Keys.SHIP14_NAME);
         }
     }
     public static string SHIP15_NAME
     {
         get
         {
-            return GetString(949014026);
+            return GetString((int)Keys.SHIP15_NAME);
         }
     }
     public static string SHIP16_NAME
     {
         get
         {
-            return GetString(977643177);
+            return GetString((int)Keys.SHIP16_NAME);
         }
     }
     public static string SHIP17_NAME
     {
         get
         {
-            return GetString(1006272328);
+            return GetString((int)Keys.SHIP17_NAME);
         }
     }
     public static string SHIP18_NAME
     {
         get
         {
-            return GetString(1034901479);
+            return GetString((int)Keys.SHIP18_NAME);
         }
     }
     public static string SHIP19_NAME
     {
         get
         {
-            return GetString(1063530630);
+            return GetString((int)Keys.SHIP19_NAME);
         }
     }
     public static string SHIP20_NAME
     {
         get
         {
-            return GetString(1693371952);
+            return GetString((int)Keys.SHIP20_NAME);
         }
     }
     public static string SHIP21_NAME
     {
         get
         {
-            return GetString(1722001103);
+            return GetString((int)Keys.SHIP21_NAME);
         }
     }
     public static string SHOP
     {
         get
         {
-            return GetString(2544374);
+            return GetString((int)Keys.SHOP);
         }
     }
     public static string SUPPORT_WS
     {
         get
         {
-            return GetString(-128773780);
+            return GetString((int)Keys.SUPPORT_WS);
         }
     }
     public static string TAP_TO_CONTINUE
     {
         get
         {
-            return GetString(-1994501329);
+            return GetString((int)Keys.TAP_TO_CONTINUE);
         }
     }
     public static string UNLOCK_SHIPS_HEADER
     {
         get
         {
-            return GetString(452279120);
+            return GetString((int)Keys.UNLOCK_SHIPS_HEADER);
         }
     }
     public static string UPLINK_ESTABLISHED
     {
         get
         {
-            return GetString(580066126);
+            return GetString((int)Keys.UPLINK_ESTABLISHED);
         }
     }
     public static string UPLOAD_PLEASE_WAIT
     {
         get
         {
-            return GetString(-1069677716);
+            return GetString((int)Keys.UPLOAD_PLEASE_WAIT);
         }
     }
     public static string UPLOADING
     {
         get
         {
-            return GetString(-269267423);
+            return GetString((int)Keys.UPLOADING);
         }
     }
     public static string WATCH_AD
     {
         get
         {
-            return GetString(1327803827);
+            return GetString((int)Keys.WATCH_AD);
         }
     }
     public static string WEEKLY
     {
         get
         {
-            return GetString(-1738378111);
+            return GetString((int)Keys.WEEKLY);
         }
     }
     public static string WINNER
     {
         get
         {
-            return GetString(-1734413249);
+            return GetString((int)Keys.WINNER);
         }
     }
     public static string WONKY_SHIP
     {
         get
         {
-            return GetString(-1989962441);
+            return GetString((int)Keys.WONKY_SHIP);
         }
     }
 }
