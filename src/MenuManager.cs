@@ -99,9 +99,9 @@ public class MenuManager : MonoBehaviour
 	}
 	public void ShowMenu(int index)
 	{
-		// Asking for the menu that is already showing does nothing, except Boot (index 0), which
-		// can always be shown again.
-		if (Instance.CurrentMenu == (Menus)index && index != 0)
+		// Asking for the menu that is already showing does nothing, except Boot, which can always
+		// be shown again.
+		if (Instance.CurrentMenu == (Menus)index && (Menus)index != Menus.Boot)
 		{
 			return;
 		}

@@ -60,9 +60,9 @@ public class Menu_GameOver : Menu {
 		string highscore = Localization.HIGH_SCORE;
 		highscore += bonusBackground;
 
-		// Flips score 20 each and near misses 5 each, so 3 flips show as 60.
-		flipBonusText.text = string.Format(flipBonus, Game.flips * 20);
-		nearMissBonusText.text = string.Format(nearMissBonus, Game.nearMiss * 5);
+		// Each flip and near miss shows the bonus it scored, so 3 flips show as 60.
+		flipBonusText.text = string.Format(flipBonus, Game.flips * Ship.FlipBonus);
+		nearMissBonusText.text = string.Format(nearMissBonus, Game.nearMiss * Ship.NearMissBonus);
 		highScoreText.text = string.Format(highscore, Game.playerData.GetOverallTopScore());
 
 		Game.BroadcastMessage(new Game.GameMessage(Game.MessageType.PostScore));
