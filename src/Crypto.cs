@@ -83,10 +83,8 @@ public class Crypto
         {
             var key = new Rfc2898DeriveBytes(sharedSecret, _salt);
 
-            byte[] bytes = cipherText;
-
             // Create the streams used for decryption.                
-            using (var msDecrypt = new MemoryStream(bytes))
+            using (var msDecrypt = new MemoryStream(cipherText))
             {
                 // Create a RijndaelManaged object
                 // with the specified key and IV.

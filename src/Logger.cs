@@ -132,7 +132,7 @@ public class Logger : MonoBehaviour
 			Debug.Log (log, context);
 		}
 		
-		LogUDP((log), LogType.Log);
+		LogUDP(log, LogType.Log);
 	}
 	
 	public static void LogWarning(object log, UnityEngine.Object context = null)
@@ -148,7 +148,7 @@ public class Logger : MonoBehaviour
 			Debug.LogWarning (log, context);
 		}
 		
-		LogUDP((log), LogType.Warning);
+		LogUDP(log, LogType.Warning);
 	}
 	
 	public static void LogError(object log, UnityEngine.Object context = null)
@@ -164,7 +164,7 @@ public class Logger : MonoBehaviour
 			Debug.LogError (log, context);
 		}
 		
-		LogUDP((log), LogType.Error);
+		LogUDP(log, LogType.Error);
 	}
 	
 	// send UDP message to same IP scope

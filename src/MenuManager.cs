@@ -202,7 +202,7 @@ public class MenuManager : MonoBehaviour
 
 		// Only a gain shows the "+N" counter, which counts down to 0 while it shrinks from double
 		// size; a loss or no change hides it.
-		int addedAmount = (Game.playerData.currency - current);
+		int addedAmount = Game.playerData.currency - current;
 		if (addedAmount > 0)
 		{
 			// Completing the previous gain first keeps its callback from hiding this one.

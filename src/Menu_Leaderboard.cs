@@ -437,7 +437,7 @@ public class Menu_Leaderboard : Menu
 
 		// Items are forced to the end of their tweens so rows show at once and no earlier
 		// animation overwrites the new text.
-		base.StopAllCoroutines();
+		StopAllCoroutines();
 
 		for(int i = 0; i < items.Length; i++)
 			AnimateItem(i);
@@ -448,7 +448,6 @@ public class Menu_Leaderboard : Menu
 				break;
 
 
-			int index = i;
 			// Each entry is expected as "name,score". An entry without a comma makes result[1]
 			// throw.
 			string[] result = response[i].Split(new char[]{','});
@@ -456,10 +455,10 @@ public class Menu_Leaderboard : Menu
 			string name = result[0].ToUpper();
 
 			// Rank numbers follow the page offset. Row 0 on page 2 shows as 21.
-			items[index].playerName.text = string.Format(nameFormat, currentPage * 10 + index + 1, name);
-			items[index].score.text = string.Format(scoreFormat, result[1]);
+			items[i].playerName.text = string.Format(nameFormat, currentPage * 10 + i + 1, name);
+			items[i].score.text = string.Format(scoreFormat, result[1]);
 
-			items[index].playerName.gameObject.SetActive(true);
+			items[i].playerName.gameObject.SetActive(true);
 		}
 
 		for(int i = response.Length ; i < items.Length; i++)

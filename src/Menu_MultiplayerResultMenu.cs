@@ -29,7 +29,7 @@ public class Menu_MultiplayerResultMenu : Menu
 		{
 			winner = "PLAYER" + Random.Range(1000, 10000);
 		}
-		playerNameText.text = (string.Format(Localization.WINNER, winner)).ToUpper();
+		playerNameText.text = string.Format(Localization.WINNER, winner).ToUpper();
 
 		Ship myShip = Game.myShip;
 		// With no local ship the screen can be skipped at once. Otherwise skipping waits 3

@@ -41,7 +41,6 @@ public class PhotonTransformViewRotationControl
 			stream.SendNext(currentRotation);
 			return;
 		}
-		Quaternion networkRotation = (Quaternion)stream.ReceiveNext();
-		m_NetworkRotation = networkRotation;
+		m_NetworkRotation = (Quaternion)stream.ReceiveNext();
 	}
 }

@@ -39,7 +39,6 @@ public class PhotonTransformViewScaleControl
 			stream.SendNext(currentScale);
 			return;
 		}
-		Vector3 networkScale = (Vector3)stream.ReceiveNext();
-		m_NetworkScale = networkScale;
+		m_NetworkScale = (Vector3)stream.ReceiveNext();
 	}
 }

@@ -93,7 +93,7 @@ public class PopupDialog : MonoBehaviour
 
 	public void OnPressClose()
 	{
-		gameObject.gameObject.SetActive(false);
+		gameObject.SetActive(false);
 	}
 
 	/// <summary>
