@@ -104,14 +104,14 @@ public class Crypto
                             // and place them in a byte array.
                             byte[] buffer = new byte[4096];
                             int read;
-                            int num = 0;
+                            int totalRead = 0;
                             while ((read = brDecrypt.Read(buffer, 0, buffer.Length)) != 0)
                             {
                                 ms.Write(buffer, 0, read);
-                                num += read;
+                                totalRead += read;
                             }
-                            decrypted = new byte[num];
-                            Array.Copy(ms.ToArray(), decrypted, num);
+                            decrypted = new byte[totalRead];
+                            Array.Copy(ms.ToArray(), decrypted, totalRead);
                         }
                     }
                 }
@@ -160,9 +160,9 @@ public class Crypto
     {
         byte[] key, iv;
         GetKeys(secret, out key, out iv);
-        var tripleDES = System.Security.Cryptography.DES.Create();
+        var des = System.Security.Cryptography.DES.Create();
 
-        ICryptoTransform crypt = tripleDES.CreateEncryptor(key, iv);
+        ICryptoTransform crypt = des.CreateEncryptor(key, iv);
         byte[] src = System.Text.Encoding.Unicode.GetBytes(text);
         byte[] dest = crypt.TransformFinalBlock(src, 0, src.Length);
         return Convert.ToBase64String(dest);
@@ -172,9 +172,9 @@ public class Crypto
     {
         byte[] key, iv;
         GetKeys(secret, out key, out iv);
-        var tripleDES = System.Security.Cryptography.DES.Create();
+        var des = System.Security.Cryptography.DES.Create();
 
-        ICryptoTransform crypt = tripleDES.CreateDecryptor(key, iv);
+        ICryptoTransform crypt = des.CreateDecryptor(key, iv);
         byte[] src = Convert.FromBase64String(text);
         byte[] dest = crypt.TransformFinalBlock(src, 0, src.Length);
         return Encoding.Unicode.GetString(dest);

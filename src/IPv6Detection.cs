@@ -28,38 +28,38 @@ public static class IPv6Detection {
 
         try {
             // One IPv6 and one IPv4 address are pinged in parallel.
-            var ping1 = new Ping(ipv6Host);
-            var ping2 = new Ping(ipv4Host);
+            var ipv6Ping = new Ping(ipv6Host);
+            var ipv4Ping = new Ping(ipv4Host);
 
             // Both pings share a 3-second deadline measured in game time.
-            var timer = Time.time + 3f;
+            var deadline = Time.time + 3f;
 
             try {
                 // The delegate returns true while either ping is pending before the deadline. It
                 // returns false once a result is stored.
                 ThreadedDelegate.ExecuteUpdateLoop(
                     () => {
-                        if(!ping2.isDone || !ping1.isDone) {
-                            if(Time.time < timer) {
+                        if(!ipv4Ping.isDone || !ipv6Ping.isDone) {
+                            if(Time.time < deadline) {
                                 return true;
                             }
                         }
-                        if(Time.time > timer) {
+                        if(Time.time > deadline) {
                             Debug.Log("IPv6Detection timed out");
                             Result = IPv6SupportType.None;
                             IsComplete = true;
                             return false;
                         }
-                        Debug.LogFormat("IPv4 time {0}ms", ping2.time);
-                        Debug.LogFormat("IPv6 time {0}ms", ping1.time);
+                        Debug.LogFormat("IPv4 time {0}ms", ipv4Ping.time);
+                        Debug.LogFormat("IPv6 time {0}ms", ipv6Ping.time);
 
                         // A ping counts as answered when its time exceeds 3 ms.
-                        if(ping1.time > 3 && ping2.time > 3) {
+                        if(ipv6Ping.time > 3 && ipv4Ping.time > 3) {
                             Result = IPv6SupportType.IPv4and6;
-                        } else if(ping1.time > 3 && ping2.time <= 3) {
+                        } else if(ipv6Ping.time > 3 && ipv4Ping.time <= 3) {
                             Result = IPv6SupportType.IPv6;
                             Debug.Log("IPv4 test failed");
-                        } else if(ping2.time > 3 && ping1.time <= 3) {
+                        } else if(ipv4Ping.time > 3 && ipv6Ping.time <= 3) {
                             Result = IPv6SupportType.IPv4;
                             Debug.Log("IPv6 test failed");
                         } else {

@@ -110,35 +110,35 @@ public class LocalizationSetter : MonoBehaviour
 	{
 		System.Array values = System.Enum.GetValues(typeof(Localization.Languages));
 		
-		int s = 0;
+		int index = 0;
 		Localization.Languages[] valueArray = new Localization.Languages[values.Length];
 		
 		foreach (var val in values)
 		{
-			valueArray[s] = (Localization.Languages)val;
-			s++;
+			valueArray[index] = (Localization.Languages)val;
+			index++;
 		}
 		
-		s = 0;
+		index = 0;
 		for (int i = 0; i < valueArray.Length; i++)
 		{
 			if (valueArray[i] == Instance.language)
 			{
-				s = i;
+				index = i;
 				break;
 			}
 		}
 		
 		// With three languages and the current one at index 2, this wraps to index 0.
-		if (s + 1 >= valueArray.Length)
+		if (index + 1 >= valueArray.Length)
 		{
-			s = 0;
+			index = 0;
 		}
 		else
 		{
-			s++;
+			index++;
 		}
 		
-		SetLanguage(valueArray[s]);
+		SetLanguage(valueArray[index]);
 	}
 }

@@ -48,17 +48,17 @@ public class Menu_GameOver : Menu {
 		cg.DOFade(1, 0.25f);
 
 		
-		string bonusBackground = ": {0}";
+		string valueFormat = ": {0}";
 		string flipBonus = Localization.FLIP_BONUS;
 		// The last character of the localized label is dropped before ": {0}" is appended; e.g.
 		// "Flips:" becomes "Flips: {0}".
-		flipBonus = flipBonus.Remove(flipBonus.Length - 1, 1) + bonusBackground;
+		flipBonus = flipBonus.Remove(flipBonus.Length - 1, 1) + valueFormat;
 
 		string nearMissBonus = Localization.NEAR_MISS;
-		nearMissBonus = nearMissBonus.Remove(nearMissBonus.Length - 1, 1) + bonusBackground;
+		nearMissBonus = nearMissBonus.Remove(nearMissBonus.Length - 1, 1) + valueFormat;
 
 		string highscore = Localization.HIGH_SCORE;
-		highscore += bonusBackground;
+		highscore += valueFormat;
 
 		// Each flip and near miss shows the bonus it scored, so 3 flips show as 60.
 		flipBonusText.text = string.Format(flipBonus, Game.flips * Ship.FlipBonus);

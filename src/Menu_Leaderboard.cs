@@ -191,7 +191,7 @@ public class Menu_Leaderboard : Menu
 				if(leaderboard == 0)
 				{
 					// Page 3 asks for 10 entries starting at offset 30, which are ranks 31 to 40.
-					Game.GetLeaderboardScoresWeekly(10, currentPage * 10, currentShip, (response) => OnGlobalLeaderboardCallback(response, requestId), (error) => OnGobalLeaderboardError(error, requestId) );
+					Game.GetLeaderboardScoresWeekly(10, currentPage * 10, currentShip, (response) => OnGlobalLeaderboardCallback(response, requestId), (error) => OnGlobalLeaderboardError(error, requestId) );
 
 					if(checkRank)
 					{
@@ -200,7 +200,7 @@ public class Menu_Leaderboard : Menu
 				}
 				else
 				{
-					Game.GetLeaderboardScores(10, currentPage * 10, currentShip, (response) => OnGlobalLeaderboardCallback(response, requestId), (error) => OnGobalLeaderboardError(error, requestId) );
+					Game.GetLeaderboardScores(10, currentPage * 10, currentShip, (response) => OnGlobalLeaderboardCallback(response, requestId), (error) => OnGlobalLeaderboardError(error, requestId) );
 
 					if(checkRank)
 					{
@@ -468,14 +468,14 @@ public class Menu_Leaderboard : Menu
 		}
 
 		if(response.Length == 0)
-			OnGobalLeaderboardError("No players in leaderboard.", currentRequest);
+			OnGlobalLeaderboardError("No players in leaderboard.", currentRequest);
 		else if(response.Length < 10)
 			nextPageButton.gameObject.SetActive(false);
 	}
 
 
 
-	private void OnGobalLeaderboardError(string error, Guid requestId)
+	private void OnGlobalLeaderboardError(string error, Guid requestId)
 	{
 		if(requestId != currentRequest)
 			return;

@@ -59,20 +59,20 @@ public class Menu_MultiplayerResultMenu : Menu
 				if (playerWinOrder[i] == PhotonNetwork.player.name)
 				{
 					// Owned boosts add together, so owning 4x, 3x and 2x gives a multiplier of 9.
-					int currMultiplayer = 0;
+					int currMultiplier = 0;
 					if (Game.HasPurchasedItem("com.torlanex.wonkyship.coinboost4x"))
 					{
-						currMultiplayer += 4;
+						currMultiplier += 4;
 					}
 
 					if (Game.HasPurchasedItem("com.torlanex.wonkyship.coinboost3x"))
 					{
-						currMultiplayer += 3;
+						currMultiplier += 3;
 					}
 
 					if (Game.HasPurchasedItem("com.torlanex.wonkyship.coinboost2x"))
 					{
-						currMultiplayer += 2;
+						currMultiplier += 2;
 					}
 
 					// Base reward falls by position: with 100 per position, first gets 300, second
@@ -81,11 +81,11 @@ public class Menu_MultiplayerResultMenu : Menu
 					int oldAmount = currToGive;
 					// The multiplier adds to the base rather than replacing it, e.g. 300 with x4
 					// pays 300 + 1200 = 1500.
-					currToGive = currToGive + (currToGive*currMultiplayer);
+					currToGive = currToGive + (currToGive*currMultiplier);
 
-					if (currMultiplayer > 0)
+					if (currMultiplier > 0)
 					{
-						playerCurrencyBonuses[i].text = string.Format("+{0} x{1}", oldAmount, currMultiplayer);
+						playerCurrencyBonuses[i].text = string.Format("+{0} x{1}", oldAmount, currMultiplier);
 					}
 					else
 					{

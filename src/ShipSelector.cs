@@ -110,14 +110,14 @@ public class ShipSelector : MonoBehaviour, IDragHandler, IBeginDragHandler, IEnd
             
             spawnedShips.Add(ship.id, ins);
         }
-        int num = 0;
+        int placedCount = 0;
         for (int i = 0; i < sorted.Count; i++)
         {
             if (spawnedShips.ContainsKey(sorted[i].id))
             {
-                spawnedShips[sorted[i].id].transform.position = transform.position + new Vector3(num * shipRadius, yOffset + sorted[i].menuYOffset);
+                spawnedShips[sorted[i].id].transform.position = transform.position + new Vector3(placedCount * shipRadius, yOffset + sorted[i].menuYOffset);
                 spawnedShips[sorted[i].id].transform.localScale = Vector3.one + Vector3.one * sorted[i].menuScaleOffset;
-                num++;
+                placedCount++;
             }
         }
     }
